@@ -1,0 +1,40 @@
+using AppStore.ViewModels;
+using AdonisUI.Controls;
+using Prism.Events;
+using System;
+using System.Windows;
+
+using JalleTo;
+
+namespace AppStore.Views
+{
+    public partial class MyMessageList : AdonisWindow
+    {
+        IEventAggregator Aggregator
+        {
+            get
+            {
+                return EventHelper.Aggregator;
+            }
+        }
+        public MyMessageList()
+        {
+            InitializeComponent();
+
+            // Every instance subscribes to the shared ShowWindowEvent, so one publish brings
+            // forward every open window of this kind.
+            Aggregator.GetEvent<ShowWindowEvent>().Subscribe(this.OnShowWindow, ThreadOption.UIThread);
+        }
+
+        private void OnShowWindow()
+        {
+            this.Show();
+            // A minimized window is restored maximized, not to its previous size.
+            if (this.WindowState == WindowState.Minimized)
+            {
+                this.WindowState = WindowState.Maximized;
+            }
+            this.Activate();
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using AppStore.ViewModels;
+using AdonisUI.Controls;
+using AppStore.config;
+using Prism.Events;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Forms;
+
+using JalleTo;
+using System;
+
+namespace AppStore.Views
+{
+    public partial class Setting : AdonisWindow
+    {
+        public Setting()
+        {
+            InitializeComponent();
+            save_path.Text = Config.ReadConfig("", "DataPath");
+        }
+
+        private void OnSureClick(object sender, RoutedEventArgs e)
+        {
+            string new_path = save_path.Text;
+            // Appends an AppStore folder unless the text already contains that word anywhere.
+            if (!new_path.Contains("AppStore"))
+            {
+                // Avoids a doubled backslash when the path already ends with one.
+                if(new_path.LastIndexOf("\\") == new_path.Length - 1)
+                {
+                    new_path = save_path.Text +  "AppStore";
+                }
+                else
+                    new_path = save_path.Text + "\\AppStore";
+            }
+            if (!System.IO.Directory.Exists(new_path))
+            {
+                // CreateDirectory throws on an invalid or inaccessible path, and nothing here
+                // catches it.
+                System.IO.Directory.CreateDirectory(new_path);
+                Console.WriteLine("路径已创建");
+            }
+
+            // Saved before the window closes; the change notice is sent after closing.
+            Config.WriteConfig("", "DataPath", new_path);
+            this.Close();
+            MessageManager.OnDataPathChangedMessageReceived("success");
+        }
+
+        private void OnChangePath(object sender, RoutedEventArgs e)
+        {
+            //带使用System.Windows.Forms;
+            using (var folder = new FolderBrowserDialog()) 
+            {
+                // The dialog result is ignored; a non-empty SelectedPath is taken even after
+                // Cancel.
+                folder.ShowDialog();
+                if (!string.IsNullOrWhiteSpace(folder.SelectedPath))
+                {
+                    string tempFoloderPath = folder.SelectedPath;
+                    this.save_path.Text = tempFoloderPath;
+                }
+               
+            }
+        }
+    }
+}

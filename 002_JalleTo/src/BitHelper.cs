@@ -37,10 +37,11 @@ namespace JalleTo
         /// <returns></returns>
         public static T BytesToStruct<T>(byte[] bytes, ref int offset, bool isBigEndian = false) where T : struct
         {
-            // The bounds check uses the marshalled size for both paths. On the big-endian path
-            // each field is read one by one, so a type whose fields sum to less than its
-            // marshalled size (padding) can pass here and still read fewer bytes.
-            var length = Marshal.SizeOf(typeof(T));
+            // The bounds check uses the marshalled size for the memory copy, and the sum of the
+            // field sizes for the big-endian path, which reads the fields one by one without padding.
+            var length = !isBigEndian ? Marshal.SizeOf(typeof(T)) : typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public)
+                .Sum(f => f.FieldType == typeof(byte[]) ? (f.GetCustomAttributes(typeof(MarshalAsAttribute), false)[0] as MarshalAsAttribute).SizeConst
+                    : f.FieldType.IsPrimitive ? Marshal.SizeOf(f.FieldType) : 0);
             if (offset + length > bytes.Length)
             {
                 throw new ArgumentOutOfRangeException();
@@ -1016,21 +1017,21 @@ namespace JalleTo
                 if (iBitOffset > 0)
                 {
                     var rr = 8 - iBitOffset;
-                    // The first byte keeps the destination bits before the field and takes the
-                    // field's bits from the value.
-                    destData[iByteOffset]   = (byte)(destData[iByteOffset] & 0xFF >> rr << rr | objData[objData.Length - size] & 0xFF >> iBitOffset);
+                    // The first byte keeps the destination bits before the field (and after it,
+                    // when the field ends in this byte) and takes the field's bits from the value.
+                    destData[iByteOffset]   = (byte)(destData[iByteOffset] & (0xFF >> rr << rr | (size == 1 ? 0xFF >> (8 - rightSkip) : 0)) | objData[objData.Length - size] & 0xFF >> iBitOffset);
                     s                       = 1;
                 }
 
                 // Only whole bytes between the first and last partial bytes are copied here. The
                 // partial bytes are merged so the destination bits around the field survive.
-                System.Array.Copy(objData, objData.Length - size + s, destData, iByteOffset + s, (int)System.Math.Floor((iBitOffset + bitLen) / 8.0) - s);
-                if (rightSkip > 0)
+                System.Array.Copy(objData, objData.Length - size + s, destData, iByteOffset + s, System.Math.Max(0, (int)System.Math.Floor((iBitOffset + bitLen) / 8.0) - s));
+                if (rightSkip > 0 && size > s)
                 {
                     var rr = 8 - rightSkip;
                     // The last byte keeps its low rightSkip destination bits and takes the field's
                     // high bits from the value.
-                    destData[iByteOffset + size - 1] = (byte)(destData[iByteOffset + size - 1] & 0xFF >> rr | (objData[objData.Length - 1] >> rr) << rr);
+                    destData[iByteOffset + size - 1] = (byte)(destData[iByteOffset + size - 1] & 0xFF >> rr | (objData[objData.Length - 1] >> rightSkip) << rightSkip);
                 }
             }
             else
@@ -1071,15 +1072,15 @@ namespace JalleTo
                 if (iBitOffset > 0)
                 {
                     var rr = 8 - iBitOffset;
-                    destData[iByteOffset]   = (byte)(destData[iByteOffset] & 0xFF >> rr << rr | objData[objData.Length - size] & 0xFF >> iBitOffset);
+                    destData[iByteOffset]   = (byte)(destData[iByteOffset] & (0xFF >> rr << rr | (size == 1 ? 0xFF >> (8 - rightSkip) : 0)) | objData[objData.Length - size] & 0xFF >> iBitOffset);
                     s                       = 1;
                 }
 
-                System.Array.Copy(objData, objData.Length - size + s, destData, iByteOffset + s, (int)System.Math.Floor((iBitOffset + bitLen) / 8.0) - s);
-                if (rightSkip > 0)
+                System.Array.Copy(objData, objData.Length - size + s, destData, iByteOffset + s, System.Math.Max(0, (int)System.Math.Floor((iBitOffset + bitLen) / 8.0) - s));
+                if (rightSkip > 0 && size > s)
                 {
                     var rr = 8 - rightSkip;
-                    destData[iByteOffset + size - 1] = (byte)(destData[iByteOffset + size - 1] & 0xFF >> rr | (objData[objData.Length - 1] >> rr) << rr);
+                    destData[iByteOffset + size - 1] = (byte)(destData[iByteOffset + size - 1] & 0xFF >> rr | (objData[objData.Length - 1] >> rightSkip) << rightSkip);
                 }
             }
             else
@@ -1117,15 +1118,15 @@ namespace JalleTo
                 if (iBitOffset > 0)
                 {
                     var rr = 8 - iBitOffset;
-                    destData[iByteOffset]   = (byte)(destData[iByteOffset] & 0xFF >> rr << rr | objData[objData.Length - size] & 0xFF >> iBitOffset);
+                    destData[iByteOffset]   = (byte)(destData[iByteOffset] & (0xFF >> rr << rr | (size == 1 ? 0xFF >> (8 - rightSkip) : 0)) | objData[objData.Length - size] & 0xFF >> iBitOffset);
                     s                       = 1;
                 }
 
-                System.Array.Copy(objData, objData.Length - size + s, destData, iByteOffset + s, (int)System.Math.Floor((iBitOffset + bitLen) / 8.0) - s);
-                if (rightSkip > 0)
+                System.Array.Copy(objData, objData.Length - size + s, destData, iByteOffset + s, System.Math.Max(0, (int)System.Math.Floor((iBitOffset + bitLen) / 8.0) - s));
+                if (rightSkip > 0 && size > s)
                 {
                     var rr = 8 - rightSkip;
-                    destData[iByteOffset + size - 1] = (byte)(destData[iByteOffset + size - 1] & 0xFF >> rr | (objData[objData.Length - 1] >> rr) << rr);
+                    destData[iByteOffset + size - 1] = (byte)(destData[iByteOffset + size - 1] & 0xFF >> rr | (objData[objData.Length - 1] >> rightSkip) << rightSkip);
                 }
             }
             else

@@ -247,9 +247,10 @@ namespace JalleTo
             Guards.ThrowIfNullOrEmpty(path, baseDir);
 
             var stringComparison = StringComparison.CurrentCultureIgnoreCase;
-            // The prefix test ignores case using the current culture. A path outside baseDir is
-            // returned unchanged.
-            if (path.StartsWith(baseDir, stringComparison))
+            // The prefix test ignores case using the current culture and must end at a path
+            // boundary. A path outside baseDir is returned unchanged.
+            if (path.StartsWith(baseDir, stringComparison) && (path.Length == baseDir.Length ||
+                @"\/".IndexOf(path[baseDir.Length]) >= 0 || @"\/".IndexOf(baseDir[baseDir.Length - 1]) >= 0))
             {
                 //满足这个条件，说明是的子文件或子文件夹的路径
                 var subPath = path.Substring(baseDir.Length);

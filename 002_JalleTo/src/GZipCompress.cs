@@ -113,8 +113,8 @@ namespace JalleTo
         /// </summary>
         public static void Decompress(DirectoryInfo dir)
         {
-            // Every top-level file is passed on, whatever its extension.
-            foreach (FileInfo fileToDecompress in dir.GetFiles())
+            // Only the top-level ".gz" files are passed on, the ones Compress(DirectoryInfo) writes.
+            foreach (FileInfo fileToDecompress in dir.GetFiles("*.gz"))
             {
                 Decompress(fileToDecompress);
             }

@@ -114,9 +114,7 @@ namespace JalleTo
             {
                 return null;
             }
-            // FileMode.Open alone requests read-write access with read-only sharing, unlike the
-            // MD5 file method.
-            using (FileStream file = new FileStream(fileName, FileMode.Open))
+            using (FileStream file = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 using (var sha = SHA1.Create())
                 {

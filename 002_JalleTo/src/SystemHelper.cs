@@ -20,7 +20,7 @@ namespace JalleTo
         /// <returns></returns>
         public static bool IsWindows7Above()
         {
-            return Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version.Major >= 6;
+            return Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version >= new Version(6, 1);
         }
 
         /// <summary>

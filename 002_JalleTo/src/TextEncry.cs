@@ -125,11 +125,12 @@ namespace JalleTo
             Guards.ThrowIfNullOrEmpty(secretKey);
 
             byte[] key = Encoding.UTF8.GetBytes(secretKey);
+            var text = new byte[data.Length];
             for (int i = 0; i < data.Length; i++)
             {
-                data[i] = (byte)(data[i] ^ key[i % key.Length]);
+                text[i] = (byte)(data[i] ^ key[i % key.Length]);
             }
-            return Encoding.UTF8.GetString(data, 0, data.Length);
+            return Encoding.UTF8.GetString(text, 0, text.Length);
         }
 
         #endregion

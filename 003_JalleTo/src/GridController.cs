@@ -77,29 +77,28 @@ namespace JalleTo
         }
 
         /// <summary>
-        /// Columns and rows use the same key, the grid's Name. Saving both for one grid leaves only
-        /// the later value, which then has to match the other collection's count.
+        /// Columns and rows are kept under the grid's Name with their own suffix.
         /// </summary>
         public static bool LoadColumnDefinitions(System.Type type, Grid grid)
         {
-            var json = UISettings.Instance.GetValueOrDefault(type, grid.Name, "");
+            var json = UISettings.Instance.GetValueOrDefault(type, grid.Name + ".Columns", "");
             return SetColumnDefinitions(grid, json);
         }
 
         public static bool LoadRowDefinitions(System.Type type, Grid grid)
         {
-            var json = UISettings.Instance.GetValueOrDefault(type, grid.Name, "");
+            var json = UISettings.Instance.GetValueOrDefault(type, grid.Name + ".Rows", "");
             return SetRowDefinitions(grid, json);
         }
 
         public static void SaveColumnDefinitions(System.Type type, Grid grid)
         {
-            UISettings.Instance.AddOrUpdateValue(type, grid.Name, GetColumnDefinitions(grid), true);
+            UISettings.Instance.AddOrUpdateValue(type, grid.Name + ".Columns", GetColumnDefinitions(grid), true);
         }
 
         public static void SaveRowDefinitions(System.Type type, Grid grid)
         {
-            UISettings.Instance.AddOrUpdateValue(type, grid.Name, GetRowDefinitions(grid), true);
+            UISettings.Instance.AddOrUpdateValue(type, grid.Name + ".Rows", GetRowDefinitions(grid), true);
         }
     }
 }

@@ -44,9 +44,9 @@ namespace JalleTo
 
         private void Worker_DoWork(object sender, DoWorkEventArgs e)
         {
-            // CancelAsync is never checked, so Stop has no effect and the loop keeps waiting for
-            // connections.
-            while (true)
+            // Stop ends the loop: a connection that arrives once cancellation is pending publishes
+            // nothing.
+            while (!worker.CancellationPending)
             {
                 try
                 {
@@ -62,7 +62,12 @@ namespace JalleTo
                             // The line sent is read only to finish the exchange; its content is
                             // not used.
                             string temp = reader.ReadLine();
-                            // Subscribers receive this on the worker thread.
+                            if (worker.CancellationPending)
+                            {
+                                break;
+                            }
+                            // UIThread subscribers receive this on the UI thread, others on the
+                            // worker thread.
                             Aggregator.GetEvent<ShowWindowEvent>().Publish();
                         }
                     }

@@ -53,6 +53,11 @@ namespace SocketOper
         private StringBuilder messageSB = new StringBuilder();
 
         /// <summary>
+        /// Keeps a UTF-8 character that is split across reads until its last byte arrives.
+        /// </summary>
+        private Decoder decoder = Encoding.UTF8.GetDecoder();
+
+        /// <summary>
         /// 构造函数
         /// </summary>
         /// <param name="clientID">一个字符串表示的ID</param>
@@ -107,6 +112,9 @@ namespace SocketOper
         /// </summary>
         private void recv()
         {
+            // One 10 KiB buffer for every read; larger frames arrive over several reads.
+            byte[] result = new byte[1024 * 10];
+            char[] chars = new char[Encoding.UTF8.GetMaxCharCount(result.Length)];
             while (true)
             {
                 try
@@ -114,8 +122,6 @@ namespace SocketOper
                     //下一个命令会阻塞当前线程
                     {
                         //获取来自服务器的消息,获取消息长度
-                        byte[] result = new byte[1024 * 1024 * 1024];
-                        // A 1 GiB buffer is allocated on every pass of the loop.
                         int receiveLength = socketClient.Receive(result);
 
                         // A return of 0 means the peer closed the connection in an orderly way.
@@ -130,11 +136,8 @@ namespace SocketOper
                             break;
                         }
 
-                        // Decoding each chunk on its own can split a multi-byte UTF-8 character
-                        // that crosses a chunk boundary.
-                        string fullMessage = Encoding.UTF8.GetString(result, 0, receiveLength);
                         //对服务器发送的消息解析
-                        messageSB.Append(fullMessage);
+                        messageSB.Append(chars, 0, decoder.GetChars(result, 0, receiveLength, chars, 0));
                         //如果收到的消息,含有结尾标识,则截断消息
                         int findstop = messageSB.ToString().IndexOf(SocketStateCode.MESSAGE_END_FLAG);
                         // A single read may hold several frames or only part of one. Whole frames

@@ -14,16 +14,10 @@ namespace SocketOper
     /// <summary>
     /// Loopback-only TCP server. Each accepted socket gets its own receive thread, and clients are
     /// tracked by the ID they send first. The lists and dictionaries are shared across those
-    /// threads with no locking.
+    /// threads with no locking; each connection keeps its own frame buffer.
     /// </summary>
     public class SocketServer
     {
-        /// <summary>
-        /// This one buffer is shared by every client thread, so partial frames from different
-        /// clients can be joined together.
-        /// </summary>
-        StringBuilder messageSB = new StringBuilder();
-
         /// <summary>
         /// 编号集合
         /// </summary>
@@ -133,9 +127,9 @@ namespace SocketOper
                 if (socketwatch != null)
                 {
                     // Closing the listener makes Accept throw, which stops watchConnecting.
-                    // serverStarted stays true, so StartServer will not restart the server
-                    // afterwards.
+                    // serverStarted is reset so that StartServer can listen again.
                     socketwatch.Close();
+                    serverStarted = false;
                     return true;
                 }
             }
@@ -188,23 +182,30 @@ namespace SocketOper
         private void recv(object socketclient)
         {
             Socket socketClient = socketclient as Socket;
+            // This connection's frame buffer and decoder: a UTF-8 character split across reads is
+            // kept by the decoder until its last byte arrives.
+            StringBuilder messageSB = new StringBuilder();
+            Decoder decoder = Encoding.UTF8.GetDecoder();
             while (true)//不停的接收客户端发送过来的消息
             {
                 // 10 KiB per read; larger frames arrive over several reads and are put back
                 // together through messageSB.
                 byte[] buffer = new byte[1024 * 10];
+                char[] chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
                 try
                 {
                     // A 10 ms pause before each read.
                     Thread.Sleep(10);
                     //下一个命令会阻塞当前线程
-                    //当客户端主动断开连接时,这里会抛出异常
+                    //客户端异常断开时这里会抛出异常; an orderly close returns 0 and is handled the same way
                     int r = socketClient.Receive(buffer);
-
-                    string fullMessage = Encoding.UTF8.GetString(buffer, 0, r);
+                    if (r < 1)
+                    {
+                        throw new SocketException((int)SocketError.ConnectionReset);
+                    }
 
                     //对来自客户端的消息解析
-                    messageSB.Append(fullMessage);
+                    messageSB.Append(chars, 0, decoder.GetChars(buffer, 0, r, chars, 0));
                     //如果收到的消息,含有结尾标识,则截断消息
                     int findstop = messageSB.ToString().IndexOf(SocketStateCode.MESSAGE_END_FLAG);
                     while (findstop > -1)
@@ -223,14 +224,14 @@ namespace SocketOper
                         {
                             //客户端发送的是ID
                             string clientID = socketMessage.Msg;
-                            // When an ID is sent again, the entry is moved to the new socket. The
-                            // old socket's reverse entry is left in place, and eventClientOnline
-                            // fires only for IDs not seen before.
+                            // When an ID is sent again, the entry is moved to the new socket and the
+                            // old socket's reverse entry is removed; eventClientOnline fires only
+                            // for IDs not seen before.
                             if (clientDict.ContainsKey(clientID))
                             {
                                 //如果客户端发送的ID已经存在则更新
+                                clientDict2.Remove(clientDict[clientID]);
                                 clientDict.Remove(clientID);
-                                clientDict2.Remove(socketClient);
                                 clientDict.Add(clientID, socketClient);
                                 clientDict2.Add(socketClient, clientID);
                             }
@@ -244,6 +245,8 @@ namespace SocketOper
                                     eventClientOnline(clientID);
                                 }
                             }
+                            // The registration is answered so that the client knows it is connected.
+                            socketClient.Send(SocketMessageUtil.CreateMessage(SocketStateCode.CLIENT_CONNECT_SUCCESS, clientID));
                         }
                         else
                         {
@@ -303,7 +306,8 @@ namespace SocketOper
         public void Close_Client(string clientID)
         {
             // Unknown or null IDs are ignored. Unlike the receive path, here the event fires after
-            // the maps are cleared.
+            // the maps are cleared; they are cleared before the socket is closed, so the receive
+            // thread that wakes up finds the socket unregistered and does not report it again.
             if (clientID == null)
             {
                 return;
@@ -314,11 +318,11 @@ namespace SocketOper
                 Socket socketClient = clientDict[clientID];
                 if (socketClient != null)
                 {
-                    socketClient.Close();
                     //将对应用户连接关系从上面三个对象中移除
                     clients.Remove(socketClient);
                     clientDict2.Remove(socketClient);
                     clientDict.Remove(clientID);
+                    socketClient.Close();
                     //触发客户端程序结束连接事件
                     if (eventClientConnectionClosed != null)
                     {

@@ -1,0 +1,39 @@
+// Stand-in for Prism.Core's DelegateCommand (Prism is not served by the package feed here):
+// a command that always can execute and runs its delegate.
+using System;
+using System.Windows.Input;
+
+namespace Prism.Commands
+{
+    public class DelegateCommand : ICommand
+    {
+        private readonly Action _execute;
+
+        public DelegateCommand(Action execute)
+        {
+            _execute = execute ?? throw new ArgumentNullException(nameof(execute));
+        }
+
+        public event EventHandler CanExecuteChanged { add { } remove { } }
+
+        public bool CanExecute(object parameter) => true;
+
+        public void Execute(object parameter) => _execute();
+    }
+
+    public class DelegateCommand<T> : ICommand
+    {
+        private readonly Action<T> _execute;
+
+        public DelegateCommand(Action<T> execute)
+        {
+            _execute = execute ?? throw new ArgumentNullException(nameof(execute));
+        }
+
+        public event EventHandler CanExecuteChanged { add { } remove { } }
+
+        public bool CanExecute(object parameter) => true;
+
+        public void Execute(object parameter) => _execute((T)parameter);
+    }
+}

@@ -1,7 +1,6 @@
 using AppStore.config;
 using AppStore.Models;
 using AppStore.protocol;
-using AppStore.Utils;
 using Prism.Commands;
 using Prism.Mvvm;
 using System;

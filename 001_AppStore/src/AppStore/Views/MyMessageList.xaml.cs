@@ -20,6 +20,7 @@ namespace AppStore.Views
         public MyMessageList()
         {
             InitializeComponent();
+            DataContext = new MyMessageListViewModel();
 
             // Every instance subscribes to the shared ShowWindowEvent, so one publish brings
             // forward every open window of this kind.

@@ -22,6 +22,7 @@ namespace AppStore.Views
         public MyOrderList()
         {
             InitializeComponent();
+            DataContext = new MyOrderListViewModel();
 
             // Same shared ShowWindowEvent as the other list windows; one publish shows all
             // subscribers.

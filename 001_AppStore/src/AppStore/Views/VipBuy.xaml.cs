@@ -23,6 +23,7 @@ namespace AppStore.Views
         public VipBuy()
         {
             InitializeComponent();
+            DataContext = new ViewModels.VipBuyViewModel();
 
             Aggregator.GetEvent<ShowWindowEvent>().Subscribe(OnShowWindow, ThreadOption.UIThread);
         }
@@ -40,6 +41,16 @@ namespace AppStore.Views
         {
             var vm = this.DataContext as ViewModels.VipBuyViewModel;
             vm?.CloseWindowCommand.Execute(e);
+        }
+
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            (this.DataContext as ViewModels.VipBuyViewModel)?.WindowClosingCommand.Execute(null);
+        }
+
+        private void Levels_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (this.DataContext as ViewModels.VipBuyViewModel)?.SelectChangedCommand.Execute(null);
         }
     }
 }

@@ -766,6 +766,7 @@ namespace AppStore.ViewModels
             OnShowQrcodeCommand = new DelegateCommand(OnShowQrcode);
 
             MessageManager.LoginOkMsgReceived += OnLoginSuccess;
+            MessageManager.NeedLoginMsgReceived += OnNeedLogin;
             MessageManager.PaySuccessMsgReceived += OnPaySuccess;
             MessageManager.VipBuySuccessMsgReceived += OnVipBuySuccess;
             MessageManager.LoginWndClosedMsgReceived += OnLoginWndClosed;
@@ -843,9 +844,9 @@ namespace AppStore.ViewModels
         private void RestartSocket()
         {
 
-            for(int i = 0; i < m_clientList.Count; i++)
+            foreach (string clientId in m_clientList.ToArray())
             {
-                CloseClient(m_clientList[i]);
+                CloseClient(clientId);
             }
             socketServer.StopServer();
 
@@ -1026,7 +1027,7 @@ namespace AppStore.ViewModels
                     start_pos_3 += newItems.Count;
                     return;
                 }
-                int startPos = 0;
+                int startPos = start_pos_3;
                 GroupedItems newItem = null;
                 int curr_type = 0;
                 for (int i = 0; i < newItems.Count; i++)
@@ -1752,6 +1753,8 @@ namespace AppStore.ViewModels
             }
             for (int i = 0; i < item2.Count; i++)
             {
+                // index is the item's position in the list it lands in, which the commands use.
+                item2[i].index = item1.Count;
                 item1.Add(item2[i]);
                 if(currType != item2[i].materialTypeId)
                 {
@@ -2008,7 +2011,7 @@ namespace AppStore.ViewModels
                         }
                         else if (IsInsideInstallPath(exeFile))
                         {
-                            CheckToStartProcessAsync(exeFile, app_id, false, false);
+                            CheckToStartProcessAsync(Path.Combine(app_install_path, exeFile), app_id, false, false);
                         }
                         else
                         {
@@ -2321,9 +2324,9 @@ namespace AppStore.ViewModels
         {
             if (userMaterialProcessList.Count > 0)
             {
-                for (int i = 0; i < m_clientList.Count; i++)
+                foreach (string clientId in m_clientList.ToArray())
                 {
-                    CloseClient(m_clientList[i]);
+                    CloseClient(clientId);
                 }
             }
             
@@ -2351,7 +2354,7 @@ namespace AppStore.ViewModels
         {
             bLoginBtShow = false;
             bUserInfoComboShow = true;
-            OnRefresh();
+            OnRefreshClick();
         }
 
         private async void OnPaySuccess(object sender, Message e)
@@ -2408,6 +2411,7 @@ namespace AppStore.ViewModels
                 Directory.CreateDirectory(app_install_path);
                 Console.WriteLine("路径已创建");
             }
+            ClearUIData();
             InitUI();
         }
 
@@ -2478,7 +2482,7 @@ namespace AppStore.ViewModels
             if (config.Config.userInfo.user_id > 0)
             {
                 AppInfo appInfo = obj as AppInfo;
-                OnDeleteNew(ref appInfo);
+                OnDeleteNew(ref appInfo, 1);
                 int index = -1;
                 for (int i = 0; i < userCollectList_1.Count; i++)
                 {
@@ -2534,7 +2538,7 @@ namespace AppStore.ViewModels
             if (config.Config.userInfo.user_id > 0)
             {
                 AppInfo appInfo = obj as AppInfo;
-                OnDeleteNew(ref appInfo);
+                OnDeleteNew(ref appInfo, 3);
                 int index = -1;
                 for (int i = 0; i < userCollectList_3.Count; i++)
                 {
@@ -2615,7 +2619,7 @@ namespace AppStore.ViewModels
             string[] subdirectories = Directory.GetDirectories(app_install_path);
             foreach (string path in subdirectories)
             {
-                if (path.Contains(AppKeyName1))
+                if (AppKeyName1.Equals(this.GetAppKeyFromFilenname(Path.GetFileName(path)), StringComparison.OrdinalIgnoreCase))
                 {
                     try
                     {
@@ -2635,14 +2639,14 @@ namespace AppStore.ViewModels
 
         }
 
-        private void OnDeleteNew(ref AppInfo Item)
+        private void OnDeleteNew(ref AppInfo Item, int categoryType)
         {
             string executableFileName = Path.GetFileNameWithoutExtension(Item.exepath);
             string AppKeyName1 = this.GetAppKeyFromFilenname(executableFileName);
             string[] subdirectories = Directory.GetDirectories(app_install_path);
             foreach (string path in subdirectories)
             {
-                if (path.Contains(AppKeyName1))
+                if (AppKeyName1.Equals(this.GetAppKeyFromFilenname(Path.GetFileName(path)), StringComparison.OrdinalIgnoreCase))
                 {
                     try
                     {
@@ -2651,7 +2655,7 @@ namespace AppStore.ViewModels
                         Item.nShowDeleteBtn = Visibility.Collapsed;
                         Item.BtnValue = "下载";
                         Item.exeFile = null;
-                        UpdateGroupedItemList(Item, 1, false);
+                        UpdateGroupedItemList(Item, categoryType, false);
                     }
                     catch (Exception ex)
                     {
@@ -2730,7 +2734,7 @@ namespace AppStore.ViewModels
                 {
                     try
                     {
-                        ZipFile.ExtractToDirectory(filePath, app_install_path);
+                        ZipFile.ExtractToDirectory(filePath, filePath.Replace(".zip", ""));
                         File.Delete(filePath);
 
                     }
@@ -2742,7 +2746,7 @@ namespace AppStore.ViewModels
                     Item[position].IsProgressBarVisible = false;
                     Item[position].BtnValue = "运行";
                     Item[position].nShowDeleteBtn = Visibility.Visible;
-                    string[] fullPath = Directory.GetFiles(app_install_path, "start.exe", SearchOption.AllDirectories);
+                    string[] fullPath = Directory.GetFiles(filePath.Replace(".zip", ""), "start.exe", SearchOption.AllDirectories);
                     if (fullPath.Length > 0)
                     {
                         Item[position].exeFile = fullPath[0];
@@ -2831,7 +2835,7 @@ namespace AppStore.ViewModels
                 {
                     try
                     {
-                        ZipFile.ExtractToDirectory(filePath, app_install_path);
+                        ZipFile.ExtractToDirectory(filePath, filePath.Replace(".zip", ""));
                         File.Delete(filePath);
 
                     }
@@ -2843,7 +2847,7 @@ namespace AppStore.ViewModels
                     Item.IsProgressBarVisible = false;
                     Item.BtnValue = "运行";
                     Item.nShowDeleteBtn = Visibility.Visible;
-                    string[] fullPath = Directory.GetFiles(app_install_path, "start.exe", SearchOption.AllDirectories);
+                    string[] fullPath = Directory.GetFiles(filePath.Replace(".zip", ""), "start.exe", SearchOption.AllDirectories);
                     if (fullPath.Length > 0)
                     {
                         Item.exeFile = fullPath[0];
@@ -3160,12 +3164,12 @@ namespace AppStore.ViewModels
                         AppOperate.SubmitUserMaterailCountAsync(process.userMaterialCount);
 
                     }
-                    userMaterialProcessList.RemoveAt(0);
+                    userMaterialProcessList.RemoveAt(i--);
 
 
-                    for (int j = 0; j < m_clientList.Count; j++)
+                    foreach (string clientId in m_clientList.ToArray())
                     {
-                        CloseClient(m_clientList[j]);
+                        CloseClient(clientId);
                     }
                 }
             }
@@ -3175,15 +3179,15 @@ namespace AppStore.ViewModels
         {
             lock (lockObject)
             {
-                for (int j = 0; j < m_clientList.Count; j++)
+                foreach (string clientId in m_clientList.ToArray())
                 {
-                    CloseClient(m_clientList[j]);
+                    CloseClient(clientId);
                 }
                 for (int i = 0; i < userMaterialProcessList.Count; i++)
                 {
                     UserMaterialProcess process = userMaterialProcessList[i];
                     Process obj = process.process;
-                    userMaterialProcessList.RemoveAt(0);
+                    userMaterialProcessList.RemoveAt(i--);
                     if (!obj.HasExited)
                     {
                         obj.Kill();

@@ -25,6 +25,8 @@ namespace AppStore.Views
             // Every instance subscribes to the shared ShowWindowEvent, so one publish brings
             // forward every open window of this kind.
             Aggregator.GetEvent<ShowWindowEvent>().Subscribe(this.OnShowWindow, ThreadOption.UIThread);
+            // A closed window is shown no more.
+            Closed += (s, e) => Aggregator.GetEvent<ShowWindowEvent>().Unsubscribe(OnShowWindow);
         }
 
         private void OnShowWindow()

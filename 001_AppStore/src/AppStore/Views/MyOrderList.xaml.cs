@@ -27,6 +27,8 @@ namespace AppStore.Views
             // Same shared ShowWindowEvent as the other list windows; one publish shows all
             // subscribers.
             Aggregator.GetEvent<ShowWindowEvent>().Subscribe(this.OnShowWindow, ThreadOption.UIThread);
+            // A closed window is shown no more.
+            Closed += (s, e) => Aggregator.GetEvent<ShowWindowEvent>().Unsubscribe(OnShowWindow);
         }
 
         private void OnShowWindow()

@@ -27,6 +27,8 @@ namespace AppStore.Views
             // Subscribes to the shared ShowWindowEvent; every subscribed window reacts to one
             // publish.
             Aggregator.GetEvent<ShowWindowEvent>().Subscribe(this.OnShowWindow, ThreadOption.UIThread);
+            // A closed window is shown no more.
+            Closed += (s, e) => Aggregator.GetEvent<ShowWindowEvent>().Unsubscribe(OnShowWindow);
         }
 
         /// <summary>

@@ -27,6 +27,8 @@ namespace AppStore.Views
 
             // 订阅消息
             Aggregator.GetEvent<ShowWindowEvent>().Subscribe(this.OnShowWindow, ThreadOption.UIThread);
+            // A closed window is shown no more.
+            Closed += (s, e) => Aggregator.GetEvent<ShowWindowEvent>().Unsubscribe(OnShowWindow);
         }
 
 

@@ -26,6 +26,8 @@ namespace AppStore.Views
             DataContext = new ViewModels.VipBuyViewModel();
 
             Aggregator.GetEvent<ShowWindowEvent>().Subscribe(OnShowWindow, ThreadOption.UIThread);
+            // A closed window is shown no more.
+            Closed += (s, e) => Aggregator.GetEvent<ShowWindowEvent>().Unsubscribe(OnShowWindow);
         }
 
         private void OnShowWindow()

@@ -186,12 +186,12 @@ namespace SocketOper
             // kept by the decoder until its last byte arrives.
             StringBuilder messageSB = new StringBuilder();
             Decoder decoder = Encoding.UTF8.GetDecoder();
+            char[] chars = new char[Encoding.UTF8.GetMaxCharCount(1024 * 10)];
             while (true)//不停的接收客户端发送过来的消息
             {
                 // 10 KiB per read; larger frames arrive over several reads and are put back
                 // together through messageSB.
                 byte[] buffer = new byte[1024 * 10];
-                char[] chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
                 try
                 {
                     // A 10 ms pause before each read.

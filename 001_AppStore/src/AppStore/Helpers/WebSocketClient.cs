@@ -11,8 +11,8 @@ namespace AppStore.Helpers
 {
     /// <summary>
     /// The push channel to the server. Its id is made here, so it is known before the connection
-    /// is up; each text message received is parsed as JSON and raised on the thread that created
-    /// the client.
+    /// is up; each text message received is parsed as JSON and raised on the application's
+    /// dispatcher, whatever thread created the client.
     /// </summary>
     public class WebSocketClient
     {
@@ -21,7 +21,6 @@ namespace AppStore.Helpers
         private readonly ClientWebSocket socket = new ClientWebSocket();
         private readonly CancellationTokenSource cancel = new CancellationTokenSource();
         private readonly SemaphoreSlim sendLock = new SemaphoreSlim(1, 1);
-        private readonly SynchronizationContext context = SynchronizationContext.Current;
 
         public event MessageReceivedHandler MessageReceived;
 
@@ -43,7 +42,6 @@ namespace AppStore.Helpers
 
         public async Task DisconnectAsync()
         {
-            cancel.Cancel();
             try
             {
                 if (socket.State == WebSocketState.Open)
@@ -55,6 +53,7 @@ namespace AppStore.Helpers
             {
                 Logger.Log(ex.Message, true);
             }
+            cancel.Cancel();
             socket.Dispose();
         }
 
@@ -101,14 +100,7 @@ namespace AppStore.Helpers
                         Logger.Log(ex.Message + " " + text, true);
                         continue;
                     }
-                    if (context != null)
-                    {
-                        context.Post(_ => MessageReceived?.Invoke(json), null);
-                    }
-                    else
-                    {
-                        MessageReceived?.Invoke(json);
-                    }
+                    System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() => MessageReceived?.Invoke(json)));
                 }
             }
             catch (Exception ex) when (ex is WebSocketException || ex is OperationCanceledException || ex is ObjectDisposedException)

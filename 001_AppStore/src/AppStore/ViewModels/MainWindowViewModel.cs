@@ -1927,18 +1927,26 @@ namespace AppStore.ViewModels
                     webSocketclient = new WebSocketClient(base_url);
                     webSocketclient.MessageReceived += OnMessageReceived;
 
-                    await webSocketclient.ConnectAsync();
+                    try
+                    {
+                        await webSocketclient.ConnectAsync();
 
-                    string id = webSocketclient.GetId();
+                        string id = webSocketclient.GetId();
 
-                    JObject InfoWriter = new JObject();
-                    InfoWriter.Add("operate", "link");
-                    InfoWriter.Add("from", "pc");
-                    InfoWriter.Add("id", id);
+                        JObject InfoWriter = new JObject();
+                        InfoWriter.Add("operate", "link");
+                        InfoWriter.Add("from", "pc");
+                        InfoWriter.Add("id", id);
 
-                    string responseString = InfoWriter.ToString();
+                        string responseString = InfoWriter.ToString();
 
-                    await webSocketclient.SendMessageAsync(responseString);
+                        await webSocketclient.SendMessageAsync(responseString);
+                    }
+                    catch (Exception ex)
+                    {
+                        Helpers.Logger.Log("InitWebSokcet: " + ex.Message, enable_log);
+                        return;
+                    }
 
                     if (m_wb_alive_timer != null)
                     {
@@ -2219,7 +2227,9 @@ namespace AppStore.ViewModels
         private void OnBaseSerialBuyClick_3(object obj)
         {
             AppTypeInfo appTypeInfo = (AppTypeInfo)obj;
-            
+            seriesBuy = new AppStore.Views.SeriesBuy(appTypeInfo);
+            seriesBuy.Owner = App.GetActiveWindow();
+            seriesBuy.ShowDialog();
         }
 
         private async Task GetUserCollectAsync()
@@ -2238,11 +2248,20 @@ namespace AppStore.ViewModels
             {
                 return;
             }
+            if (config.Config.userInfo.user_id <= 0)
+            {
+                OnLogin();
+                return;
+            }
             
             bScrollUpdate = true;
 
             start_pos_1 = 0;
             ComSelectedItem_1 = null;
+            if (GroupedItemsList_1 == null)
+            {
+                GroupedItemsList_1 = new ObservableCollection<GroupedItems>();
+            }
             GroupedItemsList_1.Clear();
             GetAppList();
 
@@ -3175,8 +3194,9 @@ namespace AppStore.ViewModels
             }
         }
 
-        private void ForceToCloseProcess()
+        private List<Task> ForceToCloseProcess()
         {
+            List<Task> submits = new List<Task>();
             lock (lockObject)
             {
                 foreach (string clientId in m_clientList.ToArray())
@@ -3192,7 +3212,7 @@ namespace AppStore.ViewModels
                     {
                         obj.Kill();
                     }
-                    AppOperate.SubmitUserMaterailCountAsync(process.userMaterialCount);
+                    submits.Add(AppOperate.SubmitUserMaterailCountAsync(process.userMaterialCount));
 
                 }
                 if (userMaterialProcessList.Count == 0)
@@ -3204,7 +3224,7 @@ namespace AppStore.ViewModels
                     }
                 }
             }
-
+            return submits;
         }
 
         private void UpdateItemInfo(int catetoryType, int AppType, int appId, bool IsProgressBarVisible, int ProgressPercentage, Visibility isDeleteBtnShow, String installPath)
@@ -3457,7 +3477,11 @@ namespace AppStore.ViewModels
         private void App_Exit(object sender, ExitEventArgs e)
         {
             //关闭子进程
-            ForceToCloseProcess();
+            List<Task> submits = ForceToCloseProcess();
+            // 等待统计上传（最多 5 秒），其间界面线程照常处理上传的回调
+            DispatcherFrame frame = new DispatcherFrame();
+            Task.WhenAny(Task.WhenAll(submits), Task.Delay(TimeSpan.FromSeconds(5))).ContinueWith(_ => frame.Continue = false);
+            Dispatcher.PushFrame(frame);
 
             if (socketServer != null)
             {

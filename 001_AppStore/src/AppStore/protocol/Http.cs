@@ -27,7 +27,7 @@ namespace AppStore.protocol
 
         /// <summary>
         /// The answer, or null when the server cannot be reached or answers no JSON. Resumes on the
-        /// caller's thread, where a refused session is signalled.
+        /// caller's thread; a refused session is signalled on the application's dispatcher.
         /// </summary>
         public static async Task<JObject> PostAsync(string url, object body, bool signalNeedLogin = true)
         {
@@ -102,7 +102,7 @@ namespace AppStore.protocol
             }
             if (signalNeedLogin && !string.IsNullOrEmpty(token) && (int?)answer?["ret_code"] == SessionInvalidCode)
             {
-                MessageManager.OnNeedLoginMessageReceived((string)answer["ret_msg"]);
+                System.Windows.Application.Current.Dispatcher.Invoke(() => MessageManager.OnNeedLoginMessageReceived((string)answer["ret_msg"]));
             }
             return answer;
         }

@@ -87,6 +87,8 @@ namespace JalleTo.Tests
             socket.Shutdown(SocketShutdown.Both);
             socket.Close();
             Assert.True(Wait(() => _closed.Contains("G")));
+            // The event is raised before the socket is closed and removed.
+            Thread.Sleep(200);
             Assert.Equal(-1, _server.GetClientPort("G"));
             Assert.False(_server.SendMsg("G", "x", "y"));
         }

@@ -100,7 +100,7 @@ namespace AppStore.Helpers
                         Logger.Log(ex.Message + " " + text, true);
                         continue;
                     }
-                    System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() => MessageReceived?.Invoke(json)));
+                    _ = System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() => MessageReceived?.Invoke(json)));
                 }
             }
             catch (Exception ex) when (ex is WebSocketException || ex is OperationCanceledException || ex is ObjectDisposedException)

@@ -125,13 +125,11 @@ namespace JalleTo
         public static string RandomString(int length)
         {
             Guards.ThrowIfNot(length > 0);
-            var rngByte = new byte[4];
-            new RNGCryptoServiceProvider().GetBytes(rngByte);
-            var rng = new Random(BitConverter.ToInt32(rngByte, 0));
+            // Every character is drawn from the system's cryptographic generator.
             string s = string.Empty;
             for (int i = 0; i < length; i++)
             {
-                s += "0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ".Substring(rng.Next(0, "0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ".Length), 1);
+                s += "0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ".Substring(RandomNumberGenerator.GetInt32(0, "0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ".Length), 1);
             }
             return s;
         }
@@ -208,8 +206,7 @@ namespace JalleTo
                     }
                     else
                     {
-                        if ((!(strReturn.EndsWith(szCh[0]) | strReturn.Length == 0))
-                            | (j != n - 2 | k != 1))
+                        if (strReturn.Length != 0 | (j != n - 2 | k != 1))
                         {
                             strReturn += szCh[k];
                         }

@@ -34,7 +34,7 @@ namespace JalleTo
             {
                 return null;
             }
-            return Dns.GetHostEntry(address).AddressList.First(s => s.AddressFamily == AddressFamily.InterNetwork).ToString();
+            return Dns.GetHostEntry(address).AddressList.FirstOrDefault(s => s.AddressFamily == AddressFamily.InterNetwork)?.ToString();
         }
 
         /// <summary>

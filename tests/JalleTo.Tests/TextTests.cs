@@ -53,6 +53,16 @@ namespace JalleTo.Tests
         }
 
         [Fact]
+        public void RandomStringsDoNotRepeat()
+        {
+            var ids = new HashSet<string>();
+            for (int i = 0; i < 200000; i++)
+            {
+                Assert.True(ids.Add(StringHelper.RandomString(10)));
+            }
+        }
+
+        [Fact]
         public void SystemAndDateHelpers()
         {
             Assert.Equal(7, DateTimeHelper.GetDayOfWeek(new DateTime(2024, 1, 7)));

@@ -377,6 +377,11 @@ namespace AppStore.ViewModels
         /// </summary>
         private async void ChoosePay()
         { 
+            // Nothing is paid for until the tier list has loaded.
+            if (SelectedItem == null)
+            {
+                return;
+            }
             if (IsWechatSelected)
             { 
                 pay_type = 0;
@@ -393,19 +398,23 @@ namespace AppStore.ViewModels
             bVipLevelHide = false;
             bQRCodeHide = true;
             _genOrderRet = await OrderOperate.GenOrderAsync(SelectedItem.id, 2, 1, 0, pay_type);
+            if (_genOrderRet == null)
+            {
+                Views.MessageBox.Show("出错了，请重试");
+                return;
+            }
             QRCodeImg = _genOrderRet.ab_qrcode_url;
 
             StartQuery();
         }
         /// <summary>
-        /// Polls the order status every 5 seconds on the UI thread through a DispatcherTimer.
+        /// Polls the order status every 5 seconds on the UI thread through a DispatcherTimer. A
+        /// timer from an earlier order is stopped, so each order is polled by one handler.
         /// </summary>
         private async void StartQuery()
         {
-            if (_queryOrdertimer == null)
-            {
-                _queryOrdertimer = new DispatcherTimer();
-            }
+            _queryOrdertimer?.Stop();
+            _queryOrdertimer = new DispatcherTimer();
             _queryOrdertimer.Interval = TimeSpan.FromSeconds(5);
 
             _queryOrdertimer.Tick += async (sender, e) =>

@@ -14,7 +14,7 @@ namespace AppStore.ViewModels
         /// </summary>
         public MessageBoxResult Result { get; private set; }
 
-        private DockPanel dockPanel = new DockPanel();
+        private DockPanel dockPanel = new DockPanel { LastChildFill = false };
 
         public CustomMessageBox(string message, string caption, MessageBoxButton button, MessageBoxImage icon)
         {
@@ -27,8 +27,11 @@ namespace AppStore.ViewModels
             // 禁用最大化按钮
             ResizeMode = ResizeMode.NoResize;
 
-            // 添加提示信息
-            Content = message;
+            // 添加提示信息: the message sits above the buttons in the same panel.
+            TextBlock text = new TextBlock { Text = message, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(10) };
+            DockPanel.SetDock(text, Dock.Top);
+            dockPanel.Children.Add(text);
+            Content = dockPanel;
 
             // 根据按钮类型添加相应的按钮
             switch (button)
@@ -74,8 +77,7 @@ namespace AppStore.ViewModels
         }
 
         /// <summary>
-        /// The button panel becomes the window content here, which replaces the content set in the
-        /// constructor.
+        /// The panel with the message and the buttons is the window content.
         /// </summary>
         protected override void OnInitialized(System.EventArgs e)
         {

@@ -873,7 +873,6 @@ namespace AppStore.ViewModels
 
         private async void OnRefresh()
         {
-            bInit = false;
             await GetUserInfo();
             bNeedQueryServer = true;
         }
@@ -2471,6 +2470,8 @@ namespace AppStore.ViewModels
 
         private void OnRefreshClick()
         {
+            // Loading on scroll waits until InitUI has filled the lists again.
+            bInit = false;
             OnRefresh();
             ClearUIData();
             InitUI();

@@ -449,6 +449,11 @@ namespace AppStore.ViewModels
         /// </summary>
         private async void ChoosePay()
         {
+            // Nothing is paid for until the level list has loaded.
+            if (SelectedItem == null)
+            {
+                return;
+            }
             if (IsWechatSelected)
             {
                 pay_type = 0;
@@ -469,8 +474,6 @@ namespace AppStore.ViewModels
 
             int use_account_fee = IsAccountUseChecked ? 1 : 0;
 
-            // This assumes a level is selected; SelectedItem is null if the level list failed to
-            // load.
             genOrderRet = await OrderOperate.GenOrderAsync(SelectedItem.id, 1, 1, use_account_fee, pay_type);
 
             if (genOrderRet == null)
@@ -504,12 +507,10 @@ namespace AppStore.ViewModels
         /// </summary>
         private async void StartQuery()
         {
-            // The timer is reused if it still exists. Each call adds one more Tick handler, so a
-            // second payment attempt without closing the window would query twice per tick.
-            if (m_queryOrdertimer == null)
-            {
-                m_queryOrdertimer = new DispatcherTimer();
-            }
+            // A timer from an earlier payment attempt is stopped, so each order is polled by one
+            // handler.
+            m_queryOrdertimer?.Stop();
+            m_queryOrdertimer = new DispatcherTimer();
 
             //设置定时器的时间间隔
             m_queryOrdertimer.Interval = TimeSpan.FromSeconds(5);

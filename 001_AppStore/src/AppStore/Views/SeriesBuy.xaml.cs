@@ -143,9 +143,10 @@ namespace AppStore.Views
         //开始查询订单是否成功
         private async void StartQuery()
         {
-            // Each call adds another Tick handler, and a null timer is recreated.
-            if (m_queryOrdertimer == null)
-                m_queryOrdertimer = new DispatcherTimer();
+            // A timer from an earlier payment attempt is stopped, so each order is polled by one
+            // handler.
+            m_queryOrdertimer?.Stop();
+            m_queryOrdertimer = new DispatcherTimer();
             m_queryOrdertimer.Interval = TimeSpan.FromSeconds(5);
             m_queryOrdertimer.Tick += async (sender, e) =>
             {

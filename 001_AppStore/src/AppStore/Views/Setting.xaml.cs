@@ -35,9 +35,16 @@ namespace AppStore.Views
             }
             if (!System.IO.Directory.Exists(new_path))
             {
-                // CreateDirectory throws on an invalid or inaccessible path, and nothing here
-                // catches it.
-                System.IO.Directory.CreateDirectory(new_path);
+                // An invalid or inaccessible path is reported and the setting is kept.
+                try
+                {
+                    System.IO.Directory.CreateDirectory(new_path);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                    return;
+                }
                 Console.WriteLine("路径已创建");
             }
 

@@ -35,8 +35,8 @@ namespace AppStore.Views
 
             try
             {
-                ManagementClass mc = new ManagementClass("Win32_ComputerSystemProduct");
-                ManagementObjectCollection moc = mc.GetInstances();
+                using ManagementClass mc = new ManagementClass("Win32_ComputerSystemProduct");
+                using ManagementObjectCollection moc = mc.GetInstances();
                 foreach (ManagementObject mo in moc)
                 {
                     // 获取设备号

@@ -54,5 +54,12 @@ namespace JalleTo.Tests
             Assert.Equal(new[] { "pear" }, _data.SelectAll<Product>().ConvertAll(s => s.name));
             Assert.Null(_data.First<Product>(s => s.name == "apple"));
         }
+
+        [Fact]
+        public void MySqlConnectionsDoNotTurnTlsOff()
+        {
+            var builder = new MySqlConnector.MySqlConnectionStringBuilder(DataHelper.GetMySqlConnectionString("db", 3306, "u", "p", "d"));
+            Assert.NotEqual(MySqlConnector.MySqlSslMode.None, builder.SslMode);
+        }
     }
 }

@@ -204,7 +204,7 @@ namespace JalleTo
         {
             // Values are put into the string as they are, so a ';' in the password or another
             // value would break the key/value parsing.
-            return $@"Data Source={address};Port={port};User ID={username};Password={password};Initial Catalog={databaseName};Charset=utf8;SslMode=none;Min pool size=1";
+            return $@"Data Source={address};Port={port};User ID={username};Password={password};Initial Catalog={databaseName};Charset=utf8;SslMode=Preferred;Min pool size=1";
         }
 
         /// <summary>

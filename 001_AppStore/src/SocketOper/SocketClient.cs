@@ -98,6 +98,7 @@ namespace SocketOper
             }
             catch (Exception e)
             {
+                socketClient?.Close();
                 //连接异常会触发的事件
                 if (eventConnectionException != null)
                 {
@@ -176,12 +177,13 @@ namespace SocketOper
                 }
                 catch
                 {
-                    // Any exception, including a parse error or a throwing callback, ends the
-                    // thread and is reported as the host closing.
+                    // Any exception, including a parse error or a throwing callback, closes the
+                    // socket, ends the thread and is reported as the host closing.
                     if (eventHostClosedConnection != null)
                     {
                         eventHostClosedConnection();
                     }
+                    socketClient.Close();
                     break;
                 }
             }

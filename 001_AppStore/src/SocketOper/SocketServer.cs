@@ -13,8 +13,8 @@ namespace SocketOper
 {
     /// <summary>
     /// Loopback-only TCP server. Each accepted socket gets its own receive thread, and clients are
-    /// tracked by the ID they send first. The lists and dictionaries are shared across those
-    /// threads with no locking; each connection keeps its own frame buffer.
+    /// tracked by the ID they send first. The list and dictionaries are shared across those
+    /// threads and are used only under a lock on clients; each connection keeps its own frame buffer.
     /// </summary>
     public class SocketServer
     {
@@ -111,6 +111,7 @@ namespace SocketOper
             }
             catch
             {
+                socketwatch?.Close();
                 return false;
             }
         }
@@ -152,7 +153,10 @@ namespace SocketOper
                     //开始监听客户端的连接请求,Accept方法会阻断当前的线程
                     //当服务器关闭时,这里会抛出异常
                     connection = socketwatch.Accept(); //一旦接受连接,创建一个通信用的Socket
-                    clients.Add(connection);
+                    lock (clients)
+                    {
+                        clients.Add(connection);
+                    }
 
                 }
                 catch (Exception e)
@@ -227,22 +231,25 @@ namespace SocketOper
                             // When an ID is sent again, the entry is moved to the new socket and the
                             // old socket's reverse entry is removed; eventClientOnline fires only
                             // for IDs not seen before.
-                            if (clientDict.ContainsKey(clientID))
+                            lock (clients)
                             {
-                                //如果客户端发送的ID已经存在则更新
-                                clientDict2.Remove(clientDict[clientID]);
-                                clientDict.Remove(clientID);
-                                clientDict.Add(clientID, socketClient);
-                                clientDict2.Add(socketClient, clientID);
-                            }
-                            else
-                            {
-                                //将clientID和socket保存在两个字典间.方便查找
-                                clientDict.Add(clientID, socketClient);
-                                clientDict2.Add(socketClient, clientID);
-                                if (eventClientOnline != null)
+                                if (clientDict.ContainsKey(clientID))
                                 {
-                                    eventClientOnline(clientID);
+                                    //如果客户端发送的ID已经存在则更新
+                                    clientDict2.Remove(clientDict[clientID]);
+                                    clientDict.Remove(clientID);
+                                    clientDict.Add(clientID, socketClient);
+                                    clientDict2.Add(socketClient, clientID);
+                                }
+                                else
+                                {
+                                    //将clientID和socket保存在两个字典间.方便查找
+                                    clientDict.Add(clientID, socketClient);
+                                    clientDict2.Add(socketClient, clientID);
+                                    if (eventClientOnline != null)
+                                    {
+                                        eventClientOnline(clientID);
+                                    }
                                 }
                             }
                             // The registration is answered so that the client knows it is connected.
@@ -253,15 +260,21 @@ namespace SocketOper
                             //触发收到客户端消息事件
                             if (eventRevicedMessage != null)
                             {
-                                // A message from a socket that has not sent an ID ends this thread
-                                // without closing the socket. This happens only when a handler is
+                                // A message from a socket that has not sent an ID closes the socket
+                                // and ends this thread. This happens only when a handler is
                                 // attached.
-                                if (!clientDict2.ContainsKey(socketClient))
+                                string clientID;
+                                lock (clients)
                                 {
-                                    // 客户端未发送过ID暂时无法返回消息
-                                    return;
+                                    if (!clientDict2.ContainsKey(socketClient))
+                                    {
+                                        // 客户端未发送过ID暂时无法返回消息
+                                        clients.Remove(socketClient);
+                                        socketClient.Close();
+                                        return;
+                                    }
+                                    clientID = clientDict2[socketClient];
                                 }
-                                string clientID = clientDict2[socketClient];
                                 eventRevicedMessage(clientID, socketMessage.Code, socketMessage.Msg);
                             }
 
@@ -272,26 +285,31 @@ namespace SocketOper
                 }
                 catch (Exception e)
                 {
-                    // A socket that never registered an ID is dropped silently, with no event and
-                    // without closing it.
-                    if (!clientDict2.ContainsKey(socketClient))
+                    lock (clients)
                     {
-                        break;
-                    }
+                        // A socket that is not registered under an ID is closed and dropped
+                        // silently, with no event.
+                        if (!clientDict2.ContainsKey(socketClient))
+                        {
+                            clients.Remove(socketClient);
+                            socketClient.Close();
+                            break;
+                        }
 
-                    // Cleanup order: notify, close, then remove from all three maps.
-                    string clientID = clientDict2[socketClient];
-                    //意外断开之后的操作
-                    if (eventClientConnectionClosed != null)
-                    {
-                        eventClientConnectionClosed(clientID);
+                        // Cleanup order: notify, close, then remove from all three maps.
+                        string clientID = clientDict2[socketClient];
+                        //意外断开之后的操作
+                        if (eventClientConnectionClosed != null)
+                        {
+                            eventClientConnectionClosed(clientID);
+                        }
+                        //服务端关闭对应的用户连接
+                        socketClient.Close();
+                        //将对应用户连接关系从上面三个对象中移除
+                        clients.Remove(socketClient);
+                        clientDict2.Remove(socketClient);
+                        clientDict.Remove(clientID);
                     }
-                    //服务端关闭对应的用户连接
-                    socketClient.Close();
-                    //将对应用户连接关系从上面三个对象中移除
-                    clients.Remove(socketClient);
-                    clientDict2.Remove(socketClient);
-                    clientDict.Remove(clientID);
 
                     break;
 
@@ -313,20 +331,23 @@ namespace SocketOper
                 return;
             }
 
-            if (clientDict != null && clientDict.ContainsKey(clientID))
+            lock (clients)
             {
-                Socket socketClient = clientDict[clientID];
-                if (socketClient != null)
+                if (clientDict != null && clientDict.ContainsKey(clientID))
                 {
-                    //将对应用户连接关系从上面三个对象中移除
-                    clients.Remove(socketClient);
-                    clientDict2.Remove(socketClient);
-                    clientDict.Remove(clientID);
-                    socketClient.Close();
-                    //触发客户端程序结束连接事件
-                    if (eventClientConnectionClosed != null)
+                    Socket socketClient = clientDict[clientID];
+                    if (socketClient != null)
                     {
-                        eventClientConnectionClosed(clientID);
+                        //将对应用户连接关系从上面三个对象中移除
+                        clients.Remove(socketClient);
+                        clientDict2.Remove(socketClient);
+                        clientDict.Remove(clientID);
+                        socketClient.Close();
+                        //触发客户端程序结束连接事件
+                        if (eventClientConnectionClosed != null)
+                        {
+                            eventClientConnectionClosed(clientID);
+                        }
                     }
                 }
             }
@@ -346,12 +367,16 @@ namespace SocketOper
 
 
                 // CreateMessage runs before the lookup, so unknown IDs still cost a serialization.
-                if (!clientDict.ContainsKey(clientID))
+                Socket socketClient;
+                lock (clients)
                 {
-                    //客户端未在后台登录
-                    return false;
+                    if (!clientDict.ContainsKey(clientID))
+                    {
+                        //客户端未在后台登录
+                        return false;
+                    }
+                    socketClient = clientDict[clientID];
                 }
-                Socket socketClient = clientDict[clientID];
 
                 if (socketClient != null)
                 {
@@ -373,11 +398,14 @@ namespace SocketOper
         /// <returns></returns>
         public int GetClientPort(string clientID)
         {
-            if (clientDict.ContainsKey(clientID))
+            lock (clients)
             {
-                // The remote port of a loopback client is the same local port the client reports
-                // through connectionServerSuccess.
-                return (clientDict[clientID].RemoteEndPoint as IPEndPoint).Port;
+                if (clientDict.ContainsKey(clientID))
+                {
+                    // The remote port of a loopback client is the same local port the client reports
+                    // through connectionServerSuccess.
+                    return (clientDict[clientID].RemoteEndPoint as IPEndPoint).Port;
+                }
             }
             return -1;
         }

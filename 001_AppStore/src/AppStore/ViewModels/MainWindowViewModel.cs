@@ -2639,7 +2639,7 @@ namespace AppStore.ViewModels
             string[] subdirectories = Directory.GetDirectories(app_install_path);
             foreach (string path in subdirectories)
             {
-                if (AppKeyName1.Equals(this.GetAppKeyFromFilenname(Path.GetFileName(path)), StringComparison.OrdinalIgnoreCase))
+                if (AppKeyName1 != null && AppKeyName1.Equals(this.GetAppKeyFromFilenname(Path.GetFileName(path)), StringComparison.OrdinalIgnoreCase))
                 {
                     try
                     {
@@ -2666,7 +2666,7 @@ namespace AppStore.ViewModels
             string[] subdirectories = Directory.GetDirectories(app_install_path);
             foreach (string path in subdirectories)
             {
-                if (AppKeyName1.Equals(this.GetAppKeyFromFilenname(Path.GetFileName(path)), StringComparison.OrdinalIgnoreCase))
+                if (AppKeyName1 != null && AppKeyName1.Equals(this.GetAppKeyFromFilenname(Path.GetFileName(path)), StringComparison.OrdinalIgnoreCase))
                 {
                     try
                     {

@@ -480,16 +480,16 @@ namespace JalleTo
             return JoinTextString(temp, mode);
         }
 
-        private static string JoinTextString(List<string> myList, int mode)
+        private static string JoinTextString(List<string> binStrings, int mode)
         {
             switch (mode)
             {
                 case 0:
                     // Every byte is padded to eight digits, so each byte takes exactly eight
                     // characters. For example, 5 becomes "00000101".
-                    return myList.Select(s => s.PadLeft(8, '0')).StringJoin(string.Empty);
+                    return binStrings.Select(s => s.PadLeft(8, '0')).StringJoin(string.Empty);
                 case 1:
-                    return myList.Select(s => s.PadLeft(8, '0')).StringJoin(@" ");
+                    return binStrings.Select(s => s.PadLeft(8, '0')).StringJoin(@" ");
                 default:
                     return string.Empty;
             }
@@ -498,20 +498,20 @@ namespace JalleTo
         /// <summary>
         /// 转换形如：101010101 的字符串至byte数组
         /// </summary>
-        /// <param name="hexString">二进制字符串</param>
+        /// <param name="binString">二进制字符串</param>
         /// <param name="padLeft">不足是否补齐(至少需要8位)</param>
         /// <returns>字节数组</returns>
-        public static byte[] ConvertBinStringToBytes(string hexString, bool padLeft = false)
+        public static byte[] ConvertBinStringToBytes(string binString, bool padLeft = false)
         {
             // Same space stripping as the hex parser. Characters other than 0 and 1 make
             // Convert.ToByte throw.
-            hexString = hexString.Replace(@" ", "");
-            if (string.IsNullOrEmpty(hexString))
+            binString = binString.Replace(@" ", "");
+            if (string.IsNullOrEmpty(binString))
             {
                 return null;
             }
 
-            if (hexString.Length % 8 != 0)
+            if (binString.Length % 8 != 0)
             {
                 if (!padLeft)
                 {
@@ -520,15 +520,15 @@ namespace JalleTo
 
                 // Zeros are added at the front up to the next multiple of eight. For example,
                 // "101" becomes "00000101", which is {0x05}.
-                var remain  = 8 - hexString.Length % 8;
-                hexString   = hexString.PadLeft(hexString.Length + remain, '0');
+                var remain  = 8 - binString.Length % 8;
+                binString   = binString.PadLeft(binString.Length + remain, '0');
             }
 
-            var data = new byte[hexString.Length / 8];
+            var data = new byte[binString.Length / 8];
             for (var index = 0; index < data.Length; index++)
             {
                 // Each group of eight characters is parsed as base-2, most significant bit first.
-                data[index] = Convert.ToByte(hexString.Substring(index * 8, 8), 2);
+                data[index] = Convert.ToByte(binString.Substring(index * 8, 8), 2);
             }
 
             return data;
@@ -563,16 +563,16 @@ namespace JalleTo
         /// <summary>
         /// 尝试转换形如：101010101 的字符串至byte数组
         /// </summary>
-        /// <param name="hexString">字符串</param>
+        /// <param name="binString">字符串</param>
         /// <param name="outData">输出解析后的字节数组</param>
         /// <param name="padLeft">不足是否补齐(至少需要8位)</param>
         /// <returns>解析成功 返回true，否则false</returns>
-        public static bool TryConvertBinStringToBytes(string hexString, out byte[] outData, bool padLeft = false)
+        public static bool TryConvertBinStringToBytes(string binString, out byte[] outData, bool padLeft = false)
         {
             try
             {
                 // As with the hex form, blank input returns true with a null outData.
-                outData = ConvertBinStringToBytes(hexString, padLeft);
+                outData = ConvertBinStringToBytes(binString, padLeft);
 
                 return true;
             }

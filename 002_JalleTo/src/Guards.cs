@@ -41,7 +41,7 @@ namespace JalleTo
             }
         }
 
-        public static void ThrowIfFolderNotFount(string path)
+        public static void ThrowIfFolderNotFound(string path)
         {
             if (!Directory.Exists(path))
             {

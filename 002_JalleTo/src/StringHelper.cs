@@ -173,8 +173,8 @@ namespace JalleTo
         {
             string szStr = value.ToString();
             string[] szCh = new string[] { "零", "一", "二", "三", "四", "五", "六", "七", "八", "九" };
-            string[] sztext1 = new string[] { "", "十", "百", "千" };
-            string[] sztext2 = new string[] { "", "万", "亿", "万亿" };
+            string[] digitUnits = new string[] { "", "十", "百", "千" };
+            string[] sectionUnits = new string[] { "", "万", "亿", "万亿" };
             string strReturn = "";
             int len = 0;
             int tlen = szStr.Length % 4;
@@ -210,7 +210,7 @@ namespace JalleTo
                         {
                             strReturn += szCh[k];
                         }
-                        strReturn += sztext1[n - j - 1];
+                        strReturn += digitUnits[n - j - 1];
                     }
                 }
                 len += vLen;
@@ -219,11 +219,11 @@ namespace JalleTo
                 {
                     if (Convert.ToInt32(sz) != 0)
                     {
-                        strReturn += sztext2[i - 1];
+                        strReturn += sectionUnits[i - 1];
                     }
                 }
                 else
-                    strReturn += sztext2[i - 1];
+                    strReturn += sectionUnits[i - 1];
             }
             if (string.IsNullOrEmpty(strReturn))
             {

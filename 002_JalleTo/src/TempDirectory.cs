@@ -57,7 +57,7 @@ namespace JalleTo
             try
             {
                 var p = Path.Combine(TempPath, subDirectoryName ?? string.Empty);
-                Guards.ThrowIfFolderNotFount(p);
+                Guards.ThrowIfFolderNotFound(p);
                 Directory.Move(p, targetPath);
                 return true;
             }

@@ -53,12 +53,12 @@ namespace JalleTo
         /// <summary>
         /// 使用RijndaelManaged算法解密
         /// </summary>
-        /// <param name="toEncryptArray">要解密的数据</param>
+        /// <param name="toDecryptArray">要解密的数据</param>
         /// <param name="password">自定义密码</param>
         /// <returns></returns>
-        public static string Decrypt(byte[] toEncryptArray, string password)
+        public static string Decrypt(byte[] toDecryptArray, string password)
         {
-            Guards.ThrowIfNot(toEncryptArray.HadItems());
+            Guards.ThrowIfNot(toDecryptArray.HadItems());
             Guards.ThrowIfNullOrEmpty(password);
             byte[] keyArray = Encoding.UTF8.GetBytes(HashHelper.GetMD5HashFromString(password, null));
 
@@ -71,7 +71,7 @@ namespace JalleTo
             };
             var decryptor = rm.CreateDecryptor();
             //解密文字  
-            var resultArray = decryptor.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+            var resultArray = decryptor.TransformFinalBlock(toDecryptArray, 0, toDecryptArray.Length);
             //获取解密后的明文
             return Encoding.UTF8.GetString(resultArray);
         }

@@ -58,12 +58,12 @@ namespace JalleTo
             {
                 if (!json.IsNullOrEmpty())
                 {
-                    GridLength[] widths = JsonHelper.Deserialize<GridLength[]>(json);
-                    if (widths != null && widths.Any() && widths.Length == grid.RowDefinitions.Count)
+                    GridLength[] heights = JsonHelper.Deserialize<GridLength[]>(json);
+                    if (heights != null && heights.Any() && heights.Length == grid.RowDefinitions.Count)
                     {
-                        for (int i = 0; i < widths.Length; ++i)
+                        for (int i = 0; i < heights.Length; ++i)
                         {
-                            grid.RowDefinitions[i].Height = widths[i];
+                            grid.RowDefinitions[i].Height = heights[i];
                         }
                         return true;
                     }

@@ -13,16 +13,16 @@ namespace JalleTo
         /// <summary>
         /// A ListView without a GridView saves an empty string, which restores nothing.
         /// </summary>
-        public static string GetColumnWidths(ListView grid)
+        public static string GetColumnWidths(ListView listView)
         {
-            GridView view = grid.View as GridView;
+            GridView view = listView.View as GridView;
             if (view == null) return string.Empty;
             return JsonHelper.Serialize(view.Columns.Select(s => s.Width));
         }
 
-        public static bool SetColumnWidths(ListView grid, string json)
+        public static bool SetColumnWidths(ListView listView, string json)
         {
-            GridView view = grid.View as GridView;
+            GridView view = listView.View as GridView;
             if (view == null) return false;
 
             if (json.IsContainValidText())
@@ -42,15 +42,15 @@ namespace JalleTo
             return false;
         }
 
-        public static bool LoadColumnWidths(System.Type type, ListView grid)
+        public static bool LoadColumnWidths(System.Type type, ListView listView)
         {
-            var json = UISettings.Instance.GetValueOrDefault(type, grid.Name, "");
-            return SetColumnWidths(grid, json);
+            var json = UISettings.Instance.GetValueOrDefault(type, listView.Name, "");
+            return SetColumnWidths(listView, json);
         }
 
-        public static void SaveColumnWidths(System.Type type, ListView grid)
+        public static void SaveColumnWidths(System.Type type, ListView listView)
         {
-            UISettings.Instance.AddOrUpdateValue(type, grid.Name, GetColumnWidths(grid), true);
+            UISettings.Instance.AddOrUpdateValue(type, listView.Name, GetColumnWidths(listView), true);
         }
     }
 }

@@ -77,13 +77,13 @@ namespace JalleTo
         /// <summary>
         /// The text must be a WindowState name such as "Maximized". Anything else is ignored.
         /// </summary>
-        public static void UpdateWindowState(Window win, string json)
+        public static void UpdateWindowState(Window win, string state)
         {
             try
             {
-                if (!string.IsNullOrEmpty(json))
+                if (!string.IsNullOrEmpty(state))
                 {
-                    win.WindowState = (WindowState)Enum.Parse(typeof(WindowState), json);
+                    win.WindowState = (WindowState)Enum.Parse(typeof(WindowState), state);
                 }
             }
             catch (Exception)

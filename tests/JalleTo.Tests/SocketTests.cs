@@ -19,7 +19,7 @@ namespace JalleTo.Tests
 
         public SocketTests()
         {
-            _server.eventRevicedMessage = (id, code, msg) => _received.Enqueue($"{id}|{code}|{msg}");
+            _server.eventReceivedMessage = (id, code, msg) => _received.Enqueue($"{id}|{code}|{msg}");
             _server.eventClientConnectionClosed = id => _closed.Enqueue(id);
             Assert.True(_server.StartServer(_port, 10));
         }

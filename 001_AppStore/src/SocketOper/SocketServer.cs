@@ -29,7 +29,7 @@ namespace SocketOper
         /// <summary>
         /// 用于通过Socket找到相应clientID
         /// </summary>
-        private Dictionary<Socket, string> clientDict2;
+        private Dictionary<Socket, string> clientIdDict;
         /// <summary>
         /// 服务器是否已经开启
         /// </summary>
@@ -54,7 +54,7 @@ namespace SocketOper
         /// 收到某个客户端报文后触发事件
         /// 返回clientID 状态码 消息
         /// </summary>
-        public Action<string, string, string> eventRevicedMessage;
+        public Action<string, string, string> eventReceivedMessage;
 
         /// <summary>
         /// 客户端意外关闭时触发事件
@@ -68,7 +68,7 @@ namespace SocketOper
         {
             clients = new List<Socket>();
             clientDict = new Dictionary<string, Socket>();
-            clientDict2 = new Dictionary<Socket, string>();
+            clientIdDict = new Dictionary<Socket, string>();
         }
 
         /// <summary>
@@ -236,16 +236,16 @@ namespace SocketOper
                                 if (clientDict.ContainsKey(clientID))
                                 {
                                     //如果客户端发送的ID已经存在则更新
-                                    clientDict2.Remove(clientDict[clientID]);
+                                    clientIdDict.Remove(clientDict[clientID]);
                                     clientDict.Remove(clientID);
                                     clientDict.Add(clientID, socketClient);
-                                    clientDict2.Add(socketClient, clientID);
+                                    clientIdDict.Add(socketClient, clientID);
                                 }
                                 else
                                 {
                                     //将clientID和socket保存在两个字典间.方便查找
                                     clientDict.Add(clientID, socketClient);
-                                    clientDict2.Add(socketClient, clientID);
+                                    clientIdDict.Add(socketClient, clientID);
                                     if (eventClientOnline != null)
                                     {
                                         eventClientOnline(clientID);
@@ -258,7 +258,7 @@ namespace SocketOper
                         else
                         {
                             //触发收到客户端消息事件
-                            if (eventRevicedMessage != null)
+                            if (eventReceivedMessage != null)
                             {
                                 // A message from a socket that has not sent an ID closes the socket
                                 // and ends this thread. This happens only when a handler is
@@ -266,16 +266,16 @@ namespace SocketOper
                                 string clientID;
                                 lock (clients)
                                 {
-                                    if (!clientDict2.ContainsKey(socketClient))
+                                    if (!clientIdDict.ContainsKey(socketClient))
                                     {
                                         // 客户端未发送过ID暂时无法返回消息
                                         clients.Remove(socketClient);
                                         socketClient.Close();
                                         return;
                                     }
-                                    clientID = clientDict2[socketClient];
+                                    clientID = clientIdDict[socketClient];
                                 }
-                                eventRevicedMessage(clientID, socketMessage.Code, socketMessage.Msg);
+                                eventReceivedMessage(clientID, socketMessage.Code, socketMessage.Msg);
                             }
 
                         }
@@ -289,7 +289,7 @@ namespace SocketOper
                     {
                         // A socket that is not registered under an ID is closed and dropped
                         // silently, with no event.
-                        if (!clientDict2.ContainsKey(socketClient))
+                        if (!clientIdDict.ContainsKey(socketClient))
                         {
                             clients.Remove(socketClient);
                             socketClient.Close();
@@ -297,7 +297,7 @@ namespace SocketOper
                         }
 
                         // Cleanup order: notify, close, then remove from all three maps.
-                        string clientID = clientDict2[socketClient];
+                        string clientID = clientIdDict[socketClient];
                         //意外断开之后的操作
                         if (eventClientConnectionClosed != null)
                         {
@@ -307,7 +307,7 @@ namespace SocketOper
                         socketClient.Close();
                         //将对应用户连接关系从上面三个对象中移除
                         clients.Remove(socketClient);
-                        clientDict2.Remove(socketClient);
+                        clientIdDict.Remove(socketClient);
                         clientDict.Remove(clientID);
                     }
 
@@ -340,7 +340,7 @@ namespace SocketOper
                     {
                         //将对应用户连接关系从上面三个对象中移除
                         clients.Remove(socketClient);
-                        clientDict2.Remove(socketClient);
+                        clientIdDict.Remove(socketClient);
                         clientDict.Remove(clientID);
                         socketClient.Close();
                         //触发客户端程序结束连接事件

@@ -14,7 +14,7 @@ namespace AppStore.Helpers
         /// </summary>
         public static string GenerateQRCode(string dirPath, string id, string token)
         {
-            var content = $"{Config.websockert_html_base_url}?id={Uri.EscapeDataString(id)}&token={Uri.EscapeDataString(token)}";
+            var content = $"{Config.websocket_html_base_url}?id={Uri.EscapeDataString(id)}&token={Uri.EscapeDataString(token)}";
             using (var generator = new QRCodeGenerator())
             using (var data = generator.CreateQrCode(content, QRCodeGenerator.ECCLevel.Q))
             {

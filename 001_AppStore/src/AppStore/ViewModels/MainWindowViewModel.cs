@@ -21,10 +21,10 @@ namespace AppStore.ViewModels
 {
     public class MainWindowViewModel : BindableBase
     {
-        private int m_num_0 = 10;
-        private int m_num_1 = 10;
-        private int m_num_2 = 100;
-        private int m_num_3 = 10;
+        private int page_size_0 = 10;
+        private int page_size_1 = 10;
+        private int page_size_2 = 100;
+        private int page_size_3 = 10;
         private int curr_vip_level = 1;
         private bool bScrollUpdate = true;
         private int curr_motion = 1;
@@ -680,10 +680,10 @@ namespace AppStore.ViewModels
 
         DispatcherTimer updateTimer;
         SocketServer socketServer;
-        String m_sClienID;
+        String m_sClientID;
         List<String> m_clientList;
         String app_install_path;
-        List<UserMaterialInfo> m_userMaterailInfo;
+        List<UserMaterialInfo> m_userMaterialInfo;
         List<UserSeriesInfo> userSeriesInfos;
 
         bool bNeedQueryServer = true;
@@ -698,7 +698,7 @@ namespace AppStore.ViewModels
         private System.Timers.Timer m_wb_alive_timer;
         private DispatcherTimer ProcessTimer;
         private int timeCount = 0;
-        private ShowWRCode showWRCode;
+        private ShowQRCode showQRCode;
 
         public MainWindowViewModel()
         {
@@ -744,7 +744,7 @@ namespace AppStore.ViewModels
             PlayVideo_1 = new DelegateCommand<object>(OnPlayVideo_1);
             PlayVideo_2 = new DelegateCommand<object>(OnPlayVideo_2);
             PlayVideo_3 = new DelegateCommand<object>(OnPlayVideo_3);
-            UserGuideCommand = new DelegateCommand(OnUserGuildCommand);
+            UserGuideCommand = new DelegateCommand(OnUserGuideCommand);
             RefreshClickDownCommand = new DelegateCommand(OnRefreshDownClick);
             RefreshClickUpCommand = new DelegateCommand(OnRefreshClick);
             OnBuySeriesCommand = new DelegateCommand(OnBuySeries);
@@ -753,10 +753,10 @@ namespace AppStore.ViewModels
             OnBaseSerialBuyCommand = new DelegateCommand<object>(OnBaseSerialBuyClick);
             OnBaseSerialBuyCommand_3 = new DelegateCommand<object>(OnBaseSerialBuyClick_3);
 
-            ScrollToBottomCommand = new DelegateCommand<object>(OnScrollToButtom);
+            ScrollToBottomCommand = new DelegateCommand<object>(OnScrollToBottom);
 
             LoadedCommand = new DelegateCommand(OnLoaded);
-            ClosingCommand = new DelegateCommand(OnCloseing);
+            ClosingCommand = new DelegateCommand(OnClosing);
             DecreaseQuantityCommand = new DelegateCommand<object>(OnDecrease);
             IncreaseQuantityCommand = new DelegateCommand<object>(OnIncrease);
             TabShowCommand = new DelegateCommand<object>(OnTabShowCommand);
@@ -772,7 +772,7 @@ namespace AppStore.ViewModels
             MessageManager.LoginWndClosedMsgReceived += OnLoginWndClosed;
 
 
-            MessageManager.MaterialBuySuccessMsgReceived += OnMaterailBuySuccess;
+            MessageManager.MaterialBuySuccessMsgReceived += OnMaterialBuySuccess;
             MessageManager.JoinChannelSuccessMsgReceived += OnJoinChannelSuccess;
 
             MessageManager.DataPathChangedMsgReceived += OnDataPathChangedSuccess;
@@ -801,11 +801,11 @@ namespace AppStore.ViewModels
             InitializeAsync();
         }
 
-        public void OnCloseing()
+        public void OnClosing()
         {
-            if (showWRCode != null)
+            if (showQRCode != null)
             {
-                showWRCode.Close();
+                showQRCode.Close();
             }
         }
 
@@ -832,12 +832,12 @@ namespace AppStore.ViewModels
         {
             Helpers.Logger.Log("StartSocketListener", enable_log);
             socketServer = new SocketServer();
-            socketServer.eventAcceptException += new Action<Exception>(serverAcceptException);
-            socketServer.eventClientOnline += new Action<string>(clientOnline);
-            socketServer.eventRevicedMessage += new Action<string, String, String>(revicedMessage);
-            socketServer.eventClientConnectionClosed += new Action<string>(clientOutline);
+            socketServer.eventAcceptException += serverAcceptException;
+            socketServer.eventClientOnline += clientOnline;
+            socketServer.eventReceivedMessage += receivedMessage;
+            socketServer.eventClientConnectionClosed += clientOffline;
             //监听端口
-            socketServer.StartServer(Convert.ToInt32(10688), Convert.ToInt32(100));
+            socketServer.StartServer(10688, 100);
 
         }
 
@@ -991,7 +991,7 @@ namespace AppStore.ViewModels
                     GroupedItemsList_1[GroupedItemsList_1.Count - 1].appInfos.Add(newItems[i]);
                 }
                 int write_num = start_pos_1 - startPos;
-                if (write_num < m_num_1)
+                if (write_num < page_size_1)
                 {
                     start_pos_1 += write_num;
                     bScrollUpdate = false;
@@ -1056,7 +1056,7 @@ namespace AppStore.ViewModels
 
                 }
                 int write_num = start_pos_3 - startPos;
-                if (write_num < m_num_3)
+                if (write_num < page_size_3)
                 {
                     start_pos_3 += write_num;
                     bScrollUpdate = false;
@@ -1117,8 +1117,8 @@ namespace AppStore.ViewModels
             return;
         }
 
-        private AppInfo GetAppInfoById(int catetoryType, int appid) {
-            if(catetoryType == 1)
+        private AppInfo GetAppInfoById(int categoryType, int appid) {
+            if(categoryType == 1)
             {
                 for (int i = 0; i < GroupedItemsList_1.Count; i++)
                 {
@@ -1130,7 +1130,7 @@ namespace AppStore.ViewModels
                         }
                     }
                 }
-            }else if (catetoryType == 3)
+            }else if (categoryType == 3)
             {
                 for (int i = 0; i < GroupedItemsList_3.Count; i++)
                 {
@@ -1218,12 +1218,12 @@ namespace AppStore.ViewModels
 
                     for (int j = 0; j < userSeriesInfos.Count; j++)
                     {
-                        UserSeriesInfo userMaterialInfo = userSeriesInfos[j];
-                        if (userMaterialInfo.materialTypeId == newItem.id)
+                        UserSeriesInfo userSeriesInfo = userSeriesInfos[j];
+                        if (userSeriesInfo.materialTypeId == newItem.id)
                         {
                             newItem.bShowSeriesVipInfo = true;
                             newItem.buySeriesText = "点击续费该系列";
-                            newItem.seriesVipInfo = "已购买：" + userMaterialInfo.startDate.Replace("-", "/") + "-" + userMaterialInfo.endDate.Replace("-", "/");
+                            newItem.seriesVipInfo = "已购买：" + userSeriesInfo.startDate.Replace("-", "/") + "-" + userSeriesInfo.endDate.Replace("-", "/");
                         }
                     }
                 }
@@ -1264,9 +1264,9 @@ namespace AppStore.ViewModels
                     newItem.bShowTagFlag = false;
                 }
                 string executableFileName = Path.GetFileNameWithoutExtension(appInfos[i].exepath);
-                string[] f = Directory.GetDirectories(app_install_path);
+                string[] subdirectories = Directory.GetDirectories(app_install_path);
 
-                AppVersionInfo appVersionInfo = CheckAppVersion(f, executableFileName);
+                AppVersionInfo appVersionInfo = CheckAppVersion(subdirectories, executableFileName);
                 if (appVersionInfo.ret == 0)
                 {
                     newItem.BtnValue = "下载";
@@ -1305,11 +1305,11 @@ namespace AppStore.ViewModels
                 }
                 else
                 {
-                    if (m_userMaterailInfo != null)
+                    if (m_userMaterialInfo != null)
                     {
-                        for (int j = 0; j < m_userMaterailInfo.Count; j++)
+                        for (int j = 0; j < m_userMaterialInfo.Count; j++)
                         {
-                            UserMaterialInfo userMaterialInfo = m_userMaterailInfo[j];
+                            UserMaterialInfo userMaterialInfo = m_userMaterialInfo[j];
                             if (userMaterialInfo.materialId == appInfos[i].id)
                             {
                                 newItem.buyContentText = "已购买";
@@ -1440,19 +1440,15 @@ namespace AppStore.ViewModels
 
         }
 
-        private string GetAppKeyFromFilenname(string fileName)
+        private string GetAppKeyFromFileName(string fileName)
         {
             try
             {
-                string strB = fileName;
-                string strA = "_";
-                int startIndex = 0;
-                int lastindex = strB.LastIndexOf(strA);
-                return strB.Substring(startIndex, lastindex);
+                return fileName.Substring(0, fileName.LastIndexOf("_"));
             }
             catch (Exception ex)
             {
-                Helpers.Logger.Log("GetAppKeyFromFilenname Exctpion:" + ex.Message + ",fileName = " + fileName + " ", enable_log);
+                Helpers.Logger.Log("GetAppKeyFromFileName Exception:" + ex.Message + ",fileName = " + fileName + " ", enable_log);
                 return null;
             }
 
@@ -1474,7 +1470,7 @@ namespace AppStore.ViewModels
         {
             AppVersionInfo appVersionInfo = new AppVersionInfo();
             appVersionInfo.ret = 0;
-            string AppKeyName1 = this.GetAppKeyFromFilenname(foldName);
+            string AppKeyName1 = this.GetAppKeyFromFileName(foldName);
             if (AppKeyName1 == null)
             {
                 Helpers.Logger.Log("AppKeyName Error! AppKeyName1=" + AppKeyName1, enable_log);
@@ -1485,7 +1481,7 @@ namespace AppStore.ViewModels
             foreach (string path in subdirectories)
             {
                 String fileName = Path.GetFileName(path);
-                string AppKeyName2 = this.GetAppKeyFromFilenname(fileName);
+                string AppKeyName2 = this.GetAppKeyFromFileName(fileName);
                 if (AppKeyName2 == null)
                 {
                     Helpers.Logger.Log("AppKeyName1 Error! AppKeyName1=" + AppKeyName2, enable_log);
@@ -1536,7 +1532,7 @@ namespace AppStore.ViewModels
 
         public async Task GetUserMaterialListAsync()
         {
-            m_userMaterailInfo = await AppOperate.GetUserMaterialListAsync();
+            m_userMaterialInfo = await AppOperate.GetUserMaterialListAsync();
             userSeriesInfos = await AppOperate.GetUserSeriesListAsync();
         }
 
@@ -1568,17 +1564,17 @@ namespace AppStore.ViewModels
             trade.name = "交易记录";
             trade.index = 2;
 
-            UserComboListItem jionChannel = new UserComboListItem();
+            UserComboListItem joinChannel = new UserComboListItem();
             if(config.Config.userInfo.type == 1)
             {
-                jionChannel.name = "加入渠道";
+                joinChannel.name = "加入渠道";
             }
             else
             {
-                jionChannel.name = "渠道码:" + config.Config.userInfo.auth_code;
+                joinChannel.name = "渠道码:" + config.Config.userInfo.auth_code;
             }
             
-            jionChannel.index = 3;
+            joinChannel.index = 3;
 
             UserComboListItem setting = new UserComboListItem();
             setting.name = "设置";
@@ -1609,7 +1605,7 @@ namespace AppStore.ViewModels
             ComUserInfoItems.Add(user);
             ComUserInfoItems.Add(charge);
             ComUserInfoItems.Add(trade);
-            ComUserInfoItems.Add(jionChannel);
+            ComUserInfoItems.Add(joinChannel);
             ComUserInfoItems.Add(setting);
             ComUserInfoItems.Add(message);
             ComUserInfoItems.Add(userServiceAgreement);
@@ -1676,30 +1672,30 @@ namespace AppStore.ViewModels
             if (curr_vip_level == 0)
             {
                 startPos = start_pos_0;
-                num = m_num_0;
+                num = page_size_0;
             }
             else if (curr_vip_level == 1 && ComSelectedItem_1 != null)
             {
                 appTypeId = ComSelectedItem_1.id;
                 startPos = start_pos_1;
-                num = m_num_1;
+                num = page_size_1;
             }
             else if (curr_vip_level == 2)
             {
                 startPos = start_pos_2;
-                num = m_num_2;
+                num = page_size_2;
             }
             else if(curr_vip_level == 3)
             {
                 startPos = start_pos_3;
-                num = m_num_3;
+                num = page_size_3;
                 appTypeId = ComSelectedItem_3.id;
             }
             List<AppInfo> appInfoList = null;
             if (ComSelectedItem_1 == null && curr_vip_level == 1)
             {
                 startPos = start_pos_1;
-                num = m_num_1;
+                num = page_size_1;
                 appInfoList = AppOperate.GetUserBuyAppList(curr_vip_level, startPos, num);
             }
             else if (appTypeId != -2)
@@ -1744,29 +1740,29 @@ namespace AppStore.ViewModels
             }
         }
 
-        private ObservableCollection<AppInfo> MergeItems(ObservableCollection<AppInfo> item1,  ObservableCollection<AppInfo> item2) {
+        private ObservableCollection<AppInfo> MergeItems(ObservableCollection<AppInfo> items,  ObservableCollection<AppInfo> newItems) {
             int currType = 0;
-            if(item1 == null)
+            if(items == null)
             {
-                item1 = new ObservableCollection<AppInfo>();
+                items = new ObservableCollection<AppInfo>();
             }
-            for (int i = 0; i < item2.Count; i++)
+            for (int i = 0; i < newItems.Count; i++)
             {
                 // index is the item's position in the list it lands in, which the commands use.
-                item2[i].index = item1.Count;
-                item1.Add(item2[i]);
-                if(currType != item2[i].materialTypeId)
+                newItems[i].index = items.Count;
+                items.Add(newItems[i]);
+                if(currType != newItems[i].materialTypeId)
                 {
                     if (curr_vip_level == 0)
                     {
                         start_pos_0 += 1;
                     }
-                    currType = item2[i].materialTypeId;
+                    currType = newItems[i].materialTypeId;
 
                 }
 
             }
-            return item1;
+            return items;
         }
 
         private async void InitUI(bool bFirstInit = false)
@@ -1884,10 +1880,10 @@ namespace AppStore.ViewModels
                 bSystemMsgShow = false;
             }
             //获取个人/广播消息
-            List<MessageInfo> messageInfos1 = await AppOperate.GetPersonalMessageAsync(0);
-            if (messageInfos1 != null && messageInfos1.Count > 0)
+            List<MessageInfo> personalMessageInfos = await AppOperate.GetPersonalMessageAsync(0);
+            if (personalMessageInfos != null && personalMessageInfos.Count > 0)
             {
-                NewMessageShow newMessageShow = new NewMessageShow(messageInfos1[0].message, messageInfos1[0].id);
+                NewMessageShow newMessageShow = new NewMessageShow(personalMessageInfos[0].message, personalMessageInfos[0].id);
                 newMessageShow.Show();
             }
             refresh_img = "../Images/refresh.png";
@@ -1906,16 +1902,16 @@ namespace AppStore.ViewModels
             bInit = true;
         }
 
-        private async void InitWebSokcet()
+        private async void InitWebSocket()
         {
             // websocket
             string token = config.Config.userInfo.token;
 
             if(token != null && token != "")
             {
-                string token_1 = TokenEncryptor.InsertSalts(token);
+                string saltedToken = TokenEncryptor.InsertSalts(token);
 
-                string base_url = config.Config.websocker_base_url + token_1;
+                string base_url = config.Config.websocket_base_url + saltedToken;
                 if (webSocketclient != null)
                 {
                     await webSocketclient.DisconnectAsync();
@@ -1943,7 +1939,7 @@ namespace AppStore.ViewModels
                     }
                     catch (Exception ex)
                     {
-                        Helpers.Logger.Log("InitWebSokcet: " + ex.Message, enable_log);
+                        Helpers.Logger.Log("InitWebSocket: " + ex.Message, enable_log);
                         return;
                     }
 
@@ -1982,7 +1978,7 @@ namespace AppStore.ViewModels
             }
             catch (Exception)
             {
-                InitWebSokcet();
+                InitWebSocket();
 
             }
         }
@@ -2032,7 +2028,7 @@ namespace AppStore.ViewModels
                         JObject InfoWriter = new JObject();
                         InfoWriter.Add("opt", "change_effect");
                         InfoWriter.Add("effect", effect);
-                        socketServer.SendMsg(m_sClienID, "change_effect", InfoWriter.ToString());
+                        socketServer.SendMsg(m_sClientID, "change_effect", InfoWriter.ToString());
 
                     }
                     else if (operate == "change_motion")
@@ -2041,27 +2037,27 @@ namespace AppStore.ViewModels
                         JObject InfoWriter = new JObject();
                         InfoWriter.Add("opt", "change_motion");
                         InfoWriter.Add("motion", motion);
-                        socketServer.SendMsg(m_sClienID, "change_motion", InfoWriter.ToString());
+                        socketServer.SendMsg(m_sClientID, "change_motion", InfoWriter.ToString());
                     }
                     else if (operate == "get_scene_info")
                     {
                         JObject InfoWriter = new JObject();
                         InfoWriter.Add("opt", "get_scene_info");
                         InfoWriter.Add("from", "pc");
-                        socketServer.SendMsg(m_sClienID, "get_scene_info", InfoWriter.ToString());
+                        socketServer.SendMsg(m_sClientID, "get_scene_info", InfoWriter.ToString());
                     }
                     else if (operate == "close_qr_wnd")
                     {
-                        if (showWRCode != null)
+                        if (showQRCode != null)
                         {
-                            showWRCode.Close();
+                            showQRCode.Close();
                         }
                     }
                 }
             }
             catch (Exception)
             {
-                InitWebSokcet();
+                InitWebSocket();
 
             }
         }
@@ -2084,7 +2080,7 @@ namespace AppStore.ViewModels
             }
         }
 
-        private void OnScrollToButtom(object obj)
+        private void OnScrollToBottom(object obj)
         {
             var scrollViewer = (System.Windows.Controls.ScrollViewer) obj;
             if (scrollViewer != null)
@@ -2351,7 +2347,7 @@ namespace AppStore.ViewModels
             Login.logOut();
             bLoginBtShow = true;
             bUserInfoComboShow = false;
-            m_userMaterailInfo = null;
+            m_userMaterialInfo = null;
             userSeriesInfos = null;
             OnLogin();
         }
@@ -2399,7 +2395,7 @@ namespace AppStore.ViewModels
         }
 
 
-        private async void OnMaterailBuySuccess(object sender, Message e)
+        private async void OnMaterialBuySuccess(object sender, Message e)
         {
             if (seriesBuy != null)
             {
@@ -2635,11 +2631,11 @@ namespace AppStore.ViewModels
         {
             var position = (int)obj;
             string executableFileName = Path.GetFileNameWithoutExtension(Item[position].exepath);
-            string AppKeyName1 = this.GetAppKeyFromFilenname(executableFileName);
+            string AppKeyName1 = this.GetAppKeyFromFileName(executableFileName);
             string[] subdirectories = Directory.GetDirectories(app_install_path);
             foreach (string path in subdirectories)
             {
-                if (AppKeyName1 != null && AppKeyName1.Equals(this.GetAppKeyFromFilenname(Path.GetFileName(path)), StringComparison.OrdinalIgnoreCase))
+                if (AppKeyName1 != null && AppKeyName1.Equals(this.GetAppKeyFromFileName(Path.GetFileName(path)), StringComparison.OrdinalIgnoreCase))
                 {
                     try
                     {
@@ -2662,11 +2658,11 @@ namespace AppStore.ViewModels
         private void OnDeleteNew(ref AppInfo Item, int categoryType)
         {
             string executableFileName = Path.GetFileNameWithoutExtension(Item.exepath);
-            string AppKeyName1 = this.GetAppKeyFromFilenname(executableFileName);
+            string AppKeyName1 = this.GetAppKeyFromFileName(executableFileName);
             string[] subdirectories = Directory.GetDirectories(app_install_path);
             foreach (string path in subdirectories)
             {
-                if (AppKeyName1 != null && AppKeyName1.Equals(this.GetAppKeyFromFilenname(Path.GetFileName(path)), StringComparison.OrdinalIgnoreCase))
+                if (AppKeyName1 != null && AppKeyName1.Equals(this.GetAppKeyFromFileName(Path.GetFileName(path)), StringComparison.OrdinalIgnoreCase))
                 {
                     try
                     {
@@ -2989,9 +2985,9 @@ namespace AppStore.ViewModels
                 }
                 else if (level == 3)
                 {
-                    for (int i = 0; i < m_userMaterailInfo.Count; i++)
+                    for (int i = 0; i < m_userMaterialInfo.Count; i++)
                     {
-                        if (m_userMaterailInfo[i].materialId == app_id)
+                        if (m_userMaterialInfo[i].materialId == app_id)
                         {
                             return 1;
                         }
@@ -3111,7 +3107,7 @@ namespace AppStore.ViewModels
             userMaterialCount.startTime = "";
             userMaterialCount.endTime = "";
 
-            userMaterialCount = await AppOperate.SubmitUserMaterailCountAsync(userMaterialCount);
+            userMaterialCount = await AppOperate.SubmitUserMaterialCountAsync(userMaterialCount);
             userMaterialProcess.userMaterialCount = userMaterialCount;
 
             if (userMaterialProcessList.Count > 0)
@@ -3181,7 +3177,7 @@ namespace AppStore.ViewModels
                 {
                     if (process.userMaterialCount != null)
                     {
-                        AppOperate.SubmitUserMaterailCountAsync(process.userMaterialCount);
+                        AppOperate.SubmitUserMaterialCountAsync(process.userMaterialCount);
 
                     }
                     userMaterialProcessList.RemoveAt(i--);
@@ -3213,7 +3209,7 @@ namespace AppStore.ViewModels
                     {
                         obj.Kill();
                     }
-                    submits.Add(AppOperate.SubmitUserMaterailCountAsync(process.userMaterialCount));
+                    submits.Add(AppOperate.SubmitUserMaterialCountAsync(process.userMaterialCount));
 
                 }
                 if (userMaterialProcessList.Count == 0)
@@ -3228,21 +3224,21 @@ namespace AppStore.ViewModels
             return submits;
         }
 
-        private void UpdateItemInfo(int catetoryType, int AppType, int appId, bool IsProgressBarVisible, int ProgressPercentage, Visibility isDeleteBtnShow, String installPath)
+        private void UpdateItemInfo(int categoryType, int AppType, int appId, bool IsProgressBarVisible, int ProgressPercentage, Visibility isDeleteBtnShow, String installPath)
         {
             lock (lockObjectCollect)
             {
                 ObservableCollection<AppInfo> Item = null;
-                AppInfo appInfot = null;
-                if (catetoryType == 0)
+                AppInfo appInfo = null;
+                if (categoryType == 0)
                 {
                     Item = Items_0;
                 }
-                else if (catetoryType == 1)
+                else if (categoryType == 1)
                 {
                     Item = Items_1;
                 }
-                else if (catetoryType == 2)
+                else if (categoryType == 2)
                 {
                     Item = Items_2;
                 }
@@ -3270,24 +3266,24 @@ namespace AppStore.ViewModels
                                 Item[i].exeFile = fullPath[0];
                             }
                         }
-                        appInfot = Item[i];
-                        if(catetoryType == 1)
+                        appInfo = Item[i];
+                        if(categoryType == 1)
                         {
                             Application.Current.Dispatcher.Invoke(() =>
                             {
-                                UpdateGroupedItemList(appInfot, 1, false);
+                                UpdateGroupedItemList(appInfo, 1, false);
                             });
                         }
 
                     }
                 }
 
-                if (catetoryType == 0)
+                if (categoryType == 0)
                 {
                     Items_0 = Item;
                     
                 }
-                else if (catetoryType == 1)
+                else if (categoryType == 1)
                 {
                     Items_1 = Item;
                     for (int j = 0; j < userCollectList_1.Count; j++)
@@ -3302,18 +3298,18 @@ namespace AppStore.ViewModels
                         }
                         if (userCollectList_1[j].id == appId)
                         {
-                            userCollectList_1[j] = appInfot;
+                            userCollectList_1[j] = appInfo;
 
                             return;
                         }
                     }
 
                 }
-                else if (catetoryType == 2)
+                else if (categoryType == 2)
                 {
                     Items_2 = Item;
                 }
-                else if (catetoryType == 3)
+                else if (categoryType == 3)
                 {
                     Items_3 = Item;
                     for (int j = 0; j < userCollectList_3.Count; j++)
@@ -3328,7 +3324,7 @@ namespace AppStore.ViewModels
                         }
                         if (userCollectList_3[j].id == appId)
                         {
-                            userCollectList_3[j] = appInfot;
+                            userCollectList_3[j] = appInfo;
 
                             return;
                         }
@@ -3340,38 +3336,38 @@ namespace AppStore.ViewModels
 
         }
 
-        private void UpdateItemInfoNew(int catetoryType, int AppType, int appId, bool IsProgressBarVisible, int ProgressPercentage, Visibility isDeleteBtnShow, String installPath)
+        private void UpdateItemInfoNew(int categoryType, int AppType, int appId, bool IsProgressBarVisible, int ProgressPercentage, Visibility isDeleteBtnShow, String installPath)
         {
             lock (lockObjectCollect)
             {
-                AppInfo appInfot = GetAppInfoById(catetoryType, appId);
-                if (appInfot == null)
+                AppInfo appInfo = GetAppInfoById(categoryType, appId);
+                if (appInfo == null)
                 {
                     return;
                 }
-                appInfot.BtnValue = ProgressPercentage.ToString() + "%";
-                appInfot.ProgressValue = ProgressPercentage;
-                appInfot.IsProgressBarVisible = IsProgressBarVisible;
+                appInfo.BtnValue = ProgressPercentage.ToString() + "%";
+                appInfo.ProgressValue = ProgressPercentage;
+                appInfo.IsProgressBarVisible = IsProgressBarVisible;
 
                 if (isDeleteBtnShow == Visibility.Visible)
                 {
-                    appInfot.BtnValue = "运行";
-                    appInfot.BtnDeleteValue = "删除";
-                    appInfot.nShowDeleteBtn = isDeleteBtnShow;
+                    appInfo.BtnValue = "运行";
+                    appInfo.BtnDeleteValue = "删除";
+                    appInfo.nShowDeleteBtn = isDeleteBtnShow;
                     string[] fullPath = Directory.GetFiles(installPath, "start.exe", SearchOption.AllDirectories);
                     if (fullPath.Length > 0)
                     {
-                        appInfot.exeFile = fullPath[0];
+                        appInfo.exeFile = fullPath[0];
                     }
                 }
 
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    UpdateGroupedItemList(appInfot, catetoryType, false);
+                    UpdateGroupedItemList(appInfo, categoryType, false);
                 });
 
 
-                if (catetoryType == 1)
+                if (categoryType == 1)
                 {
                     for (int j = 0; j < userCollectList_1.Count; j++)
                     {
@@ -3383,16 +3379,16 @@ namespace AppStore.ViewModels
                         {
                             return;
                         }
-                        if (userCollectList_1[j].id == appInfot.id)
+                        if (userCollectList_1[j].id == appInfo.id)
                         {
-                            userCollectList_1[j] = appInfot;
+                            userCollectList_1[j] = appInfo;
 
                             return;
                         }
                     }
 
                 }
-                else if (catetoryType == 3)
+                else if (categoryType == 3)
                 {
                     for (int j = 0; j < userCollectList_3.Count; j++)
                     {
@@ -3404,9 +3400,9 @@ namespace AppStore.ViewModels
                         {
                             return;
                         }
-                        if (userCollectList_3[j].id == appInfot.id)
+                        if (userCollectList_3[j].id == appInfo.id)
                         {
-                            userCollectList_3[j] = appInfot;
+                            userCollectList_3[j] = appInfo;
 
                             return;
                         }
@@ -3511,7 +3507,7 @@ namespace AppStore.ViewModels
             m_clientList.Add(clientID);
         }
 
-        private void revicedMessage(String clientID, String code, String message)
+        private void receivedMessage(String clientID, String code, String message)
         {
             try
             {
@@ -3532,7 +3528,7 @@ namespace AppStore.ViewModels
             }
             Console.WriteLine(recMsg);
             Helpers.Logger.Log(recMsg,enable_log);
-            m_sClienID = clientId;
+            m_sClientID = clientId;
             string method = jsonReader["opt"].ToString();
             string name = null;
             if (method == "ping")
@@ -3577,9 +3573,9 @@ namespace AppStore.ViewModels
             socketServer.Close_Client(ClientId);
 
         }
-        private void clientOutline(String clientID)
+        private void clientOffline(String clientID)
         {
-            Helpers.Logger.Log("clientOutline clientID :" + clientID + " ", enable_log);
+            Helpers.Logger.Log("clientOffline clientID :" + clientID + " ", enable_log);
             if (m_clientList.Contains(clientID))
             {
                 m_clientList.Remove(clientID);
@@ -3856,7 +3852,7 @@ namespace AppStore.ViewModels
             PlayShowVideo(videoUrl);
         }
 
-        private void OnUserGuildCommand()
+        private void OnUserGuideCommand()
         {
             string url = "http://help.appvendor.example/%e4%bd%bf%e7%94%a8%e8%af%b4%e6%98%8e/";
             ProcessStartInfo psi = new ProcessStartInfo(url);
@@ -3868,29 +3864,29 @@ namespace AppStore.ViewModels
         {
             if(webSocketclient == null)
             { 
-                InitWebSokcet();
+                InitWebSocket();
             }
             if(webSocketclient == null) {
                 Views.MessageBox.Show("请先登录");
                 return;
             }
-            string token_1 = TokenEncryptor.InsertSalts(config.Config.userInfo.token);
+            string saltedToken = TokenEncryptor.InsertSalts(config.Config.userInfo.token);
             string qrCodePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "appvendor");
             if (!System.IO.Directory.Exists(qrCodePath))
             {
                 System.IO.Directory.CreateDirectory(qrCodePath);
             }
 
-            string file_path = IPAndQRCode.GenerateQRCode(qrCodePath, webSocketclient.GetId(), token_1);
+            string file_path = IPAndQRCode.GenerateQRCode(qrCodePath, webSocketclient.GetId(), saltedToken);
             
-            if (showWRCode != null)
+            if (showQRCode != null)
             {
-                showWRCode.Close();
-                showWRCode = null;
+                showQRCode.Close();
+                showQRCode = null;
             }
 
-            showWRCode = new ShowWRCode(file_path);
-            showWRCode.Show();
+            showQRCode = new ShowQRCode(file_path);
+            showQRCode.Show();
         }
 
     }

@@ -14,7 +14,7 @@ namespace AppStore.ViewModels
     class OrderInfoUI
     {
         public string order_sn { get; set; }
-        public string comodity_name { get; set; }
+        public string commodity_name { get; set; }
         public string num { get; set; }
         public string buy_time { get; set; }
         public string total_pay { get; set; }
@@ -128,7 +128,7 @@ namespace AppStore.ViewModels
 
                 info.order_sn = userInfo.oOrder.orderNo;
 
-                info.comodity_name = userInfo.commodity_name;
+                info.commodity_name = userInfo.commodity_name;
 
                 info.buy_time = userInfo.oOrder.payDate;
 

@@ -64,8 +64,8 @@ namespace AppStore.Views
                 folder.ShowDialog();
                 if (!string.IsNullOrWhiteSpace(folder.SelectedPath))
                 {
-                    string tempFoloderPath = folder.SelectedPath;
-                    this.save_path.Text = tempFoloderPath;
+                    string tempFolderPath = folder.SelectedPath;
+                    this.save_path.Text = tempFolderPath;
                 }
                
             }

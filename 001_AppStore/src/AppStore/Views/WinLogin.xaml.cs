@@ -23,7 +23,7 @@ namespace AppStore.Views
     public partial class WinLogin : AdonisWindow
     {
 
-        UserProtcolWnd pUserProtcolWnd = null;
+        UserProtocolWnd pUserProtocolWnd = null;
         public WinLogin()
         {
             InitializeComponent();
@@ -155,9 +155,9 @@ namespace AppStore.Views
                 return;
             }
 
-            if(pUserProtcolWnd!=null)
+            if(pUserProtocolWnd!=null)
             {
-                if(pUserProtcolWnd.IsUserRead()==false)
+                if(pUserProtocolWnd.IsUserRead()==false)
                 {
                     MessageBox.Show("请查阅用户注册协议！");
                     return;
@@ -275,7 +275,7 @@ namespace AppStore.Views
                 Label_smscode.Visibility = Visibility.Visible;
                 login_smscode.Visibility = Visibility.Visible;
                 smsLoginButton.Visibility = Visibility.Visible;
-                SmSorPwdBtn.Content = "密码登录";
+                SmsOrPwdBtn.Content = "密码登录";
             }
             else
             {
@@ -285,7 +285,7 @@ namespace AppStore.Views
                 Label_smscode.Visibility = Visibility.Hidden;
                 login_smscode.Visibility = Visibility.Hidden;
                 smsLoginButton.Visibility = Visibility.Hidden;
-                SmSorPwdBtn.Content = "短信登录";
+                SmsOrPwdBtn.Content = "短信登录";
             }
         }
 
@@ -341,8 +341,8 @@ namespace AppStore.Views
         {
             if(checkBtnUserAuth.IsChecked==true)
             {
-                pUserProtcolWnd = new UserProtcolWnd();
-                pUserProtcolWnd.Show();
+                pUserProtocolWnd = new UserProtocolWnd();
+                pUserProtocolWnd.Show();
             }
         }
     }

@@ -26,8 +26,8 @@ namespace AppStore.config
         #region 安装文件
      
 
-        public static string websocker_base_url = @"ws://203.0.113.10:8088/ws?param=";
-        public static string websockert_html_base_url = @"http://mobile.appstore.example";
+        public static string websocket_base_url = @"ws://203.0.113.10:8088/ws?param=";
+        public static string websocket_html_base_url = @"http://mobile.appstore.example";
         public static string base_url = @"https://api.appstore.example/fxrmaster/";
         public static string file_url = @"http://cdn.appstore.example/upload/xrroom";
         public static string cdn_base_url = @"http://cdn.appstore.example/upload/xrroom";

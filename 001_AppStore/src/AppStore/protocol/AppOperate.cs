@@ -110,7 +110,7 @@ namespace AppStore.protocol
         /// <summary>
         /// The usage record as the server keeps it, to be submitted again when the app exits.
         /// </summary>
-        public static Task<UserMaterialCount> SubmitUserMaterailCountAsync(UserMaterialCount count)
+        public static Task<UserMaterialCount> SubmitUserMaterialCountAsync(UserMaterialCount count)
         {
             return Http.DataAsync<UserMaterialCount>(Config.submit_user_material_count_url, count);
         }

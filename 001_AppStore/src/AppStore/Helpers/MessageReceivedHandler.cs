@@ -1,4 +1,3 @@
-using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 
 namespace AppStore.Helpers

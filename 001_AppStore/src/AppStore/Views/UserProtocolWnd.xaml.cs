@@ -6,14 +6,14 @@ using System.Windows.Threading;
 namespace AppStore.Views
 {
     /// <summary>
-    /// UserProtcolWnd.xaml 的交互逻辑
+    /// UserProtocolWnd.xaml 的交互逻辑
     /// </summary>
-    public partial class UserProtcolWnd : AdonisWindow
+    public partial class UserProtocolWnd : AdonisWindow
     {
         int timecompute=10;
         DispatcherTimer readTimer;
         bool bcanclose = false;
-        public UserProtcolWnd()
+        public UserProtocolWnd()
         {
             InitializeComponent();
             InitUiAsync();
@@ -25,7 +25,7 @@ namespace AppStore.Views
             readTimer.Start();
 
 
-            Closing += MainWindow_Closing;
+            Closing += UserProtocolWnd_Closing;
         }
 
 
@@ -42,7 +42,7 @@ namespace AppStore.Views
             this.Close();
         }
 
-        private void MainWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        private void UserProtocolWnd_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             if (bcanclose==false)
             {
@@ -62,20 +62,20 @@ namespace AppStore.Views
         {
             timecompute--;
 
-            String conformText;
+            String confirmText;
             if (timecompute>0)
             {
-                conformText = "确定(" + timecompute.ToString() + ")";
+                confirmText = "确定(" + timecompute.ToString() + ")";
                 
             }
             else
             {
-                conformText = "确定";
+                confirmText = "确定";
                 bcanclose = true;
                 readTimer.Stop();
             }
 
-            comformBtn.Content = conformText;
+            confirmBtn.Content = confirmText;
         }
     }
 }

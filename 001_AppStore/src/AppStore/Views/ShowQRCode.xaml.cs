@@ -12,7 +12,7 @@ using JalleTo;
 
 namespace AppStore.Views
 {
-    public partial class ShowWRCode : AdonisUI.Controls.AdonisWindow
+    public partial class ShowQRCode : AdonisUI.Controls.AdonisWindow
     {
         private BitmapImage _bitmap;
         private string _filePath;
@@ -25,7 +25,7 @@ namespace AppStore.Views
             }
         }
 
-        public ShowWRCode(string file)
+        public ShowQRCode(string file)
         {
             InitializeComponent();
 

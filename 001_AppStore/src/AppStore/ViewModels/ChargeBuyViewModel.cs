@@ -290,19 +290,18 @@ namespace AppStore.ViewModels
                 DiscountText = (Config.userInfo.discount_level * 100).ToString() + "%";
             }
             total_price = SelectedItem.factChargeFee;
-            float total_price2 = 0.0f;
+            float final_price = 0.0f;
             if (Config.userInfo.discount_level == 1.0f || Config.userInfo.type == 1)
             {
-                total_price2 = total_price;
+                final_price = total_price;
             }
             else
             {
-                total_price2 = total_price * Config.userInfo.discount_level;
+                final_price = total_price * Config.userInfo.discount_level;
             }
             // Example: a factChargeFee of 10000 with a discount_level of 0.8 gives 8000, which
             // displays as "80 元".
-            float tmp = (float)Math.Round(total_price2 / 100.0f, 2);
-            TotalPriceText = tmp.ToString() + " 元";
+            TotalPriceText = (float)Math.Round(final_price / 100.0f, 2) + " 元";
         }
 
         /// <summary>
@@ -347,17 +346,16 @@ namespace AppStore.ViewModels
             }
 
             total_price = SelectedItem.factChargeFee;
-            float total_price2 = 0.0f;
+            float final_price = 0.0f;
             if (Config.userInfo.discount_level == 1.0f || Config.userInfo.type == 1)
             {
-                total_price2 = total_price;
+                final_price = total_price;
             }
             else
             {
-                total_price2 = total_price * Config.userInfo.discount_level;
+                final_price = total_price * Config.userInfo.discount_level;
             }
-            float tmp = (float)Math.Round(total_price2 / 100.0f, 2);
-            TotalPriceText = tmp.ToString() + " 元";
+            TotalPriceText = (float)Math.Round(final_price / 100.0f, 2) + " 元";
         }
 
         /// <summary>

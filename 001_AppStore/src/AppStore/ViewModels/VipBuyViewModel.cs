@@ -400,9 +400,7 @@ namespace AppStore.ViewModels
                 final_price = total_price * Config.userInfo.discount_level;
             }
 
-            double bb = final_price / 100.0f;
-            float vv = (float)Math.Round(bb, 2);
-            this.TotalPriceText = vv + " 元";
+            this.TotalPriceText = (float)Math.Round(final_price / 100.0f, 2) + " 元";
         }
 
         /// <summary>
@@ -623,11 +621,9 @@ namespace AppStore.ViewModels
                     current_price = total_price * Config.userInfo.discount_level;
 
                 }
-                float vv = current_price / 100.0f;
-                this.TotalPriceText = vv + " 元";
+                this.TotalPriceText = current_price / 100.0f + " 元";
 
-                float aa = (float)Math.Round(Config.userInfo.uAccountFee / 100.0f, 2);
-                this.AccountLeftText = aa + "元";
+                this.AccountLeftText = (float)Math.Round(Config.userInfo.uAccountFee / 100.0f, 2) + "元";
             }
 
 

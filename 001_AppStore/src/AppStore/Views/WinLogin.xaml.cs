@@ -298,7 +298,7 @@ namespace AppStore.Views
 
         private async void OnLoginSmsAuthCodeClick(object sender, RoutedEventArgs e)
         {
-            if (!isCountdownRunning2)
+            if (!isLoginCountdownRunning)
             {
                 String phoneNumber = login_name.Text;
                 if (string.IsNullOrWhiteSpace(phoneNumber))
@@ -314,28 +314,28 @@ namespace AppStore.Views
                 }
                 AppOperate.GenSmsAuthCodeAsync(phoneNumber);
 
-                isCountdownRunning2 = true;
+                isLoginCountdownRunning = true;
                 // 禁用验证码按钮
                 smsLoginButton.IsEnabled = false;
 
                 // 循环倒计时
-                while (countdownSeconds2 > 0)
+                while (loginCountdownSeconds > 0)
                 {
-                    smsLoginButton.Content = $"{countdownSeconds2}s";
+                    smsLoginButton.Content = $"{loginCountdownSeconds}s";
                     await Task.Delay(1000); // 延迟1秒
-                    countdownSeconds2--;
+                    loginCountdownSeconds--;
                 }
 
                 // 恢复按钮状态
                 smsLoginButton.Content = "验证码";
                 smsLoginButton.IsEnabled = true;
-                countdownSeconds2 = 120; // 重置倒计时秒数
-                isCountdownRunning2 = false;
+                loginCountdownSeconds = 120; // 重置倒计时秒数
+                isLoginCountdownRunning = false;
             }
         }
 
-        private int countdownSeconds2 = 120; // 倒计时秒数
-        private bool isCountdownRunning2 = false; // 倒计时是否正在进行
+        private int loginCountdownSeconds = 120; // 倒计时秒数
+        private bool isLoginCountdownRunning = false; // 倒计时是否正在进行
 
         private void checkBtnUserAuth_Click(object sender, RoutedEventArgs e)
         {
